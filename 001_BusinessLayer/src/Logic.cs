@@ -1,0 +1,13 @@
+using System.Runtime.CompilerServices;
+using SyvoFen;
+
+namespace BusinessLayer
+{
+    public class Logic
+    {
+        public Logic()
+        {
+
+        }
+    }
+}
