@@ -94,9 +94,7 @@ namespace BusinessLayer
             {
                 GlobalITSVariables.bUse = useCred;
 
-                SyvoFen.CWApplication cwApp = Activator.CreateInstance(
-                 Marshal.GetTypeFromCLSID(
-                 new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E"))) as SyvoFen.CWApplication;
+                SyvoFen.CWApplication cwApp = new SyvoFen.CWApplication();
 
                 SyvoFen.CWClient oClient = SyvoFenImportClass.CreateoClient(GlobalVariables.sPath, "ITS");
 
@@ -501,9 +499,7 @@ namespace BusinessLayer
 
                 System.Threading.Thread.Sleep(5000);
 
-                SyvoFen.CWApplication cwApp = Activator.CreateInstance(
-                Marshal.GetTypeFromCLSID(
-                new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E"))) as SyvoFen.CWApplication;
+                SyvoFen.CWApplication cwApp = new SyvoFen.CWApplication();
 
                 SyvoFen.CWClient oClient = SyvoFenImportClass.CreateoClient(sClientPath, "ITS");
 
@@ -582,9 +578,7 @@ namespace BusinessLayer
         //the endpoints
         public static void CreateEndPointTxt(string URL, string PortNr)
         {
-            SyvoFen.CWApplication cwApp = Activator.CreateInstance(
-                Marshal.GetTypeFromCLSID(
-                new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E"))) as SyvoFen.CWApplication;
+            SyvoFen.CWApplication cwApp = new SyvoFen.CWApplication();
 
             var myProgramPath = cwApp["ProgramPath"];
 

@@ -69,7 +69,7 @@ namespace BusinessLayer
 
                 SyvoFenImportClass.WriteToLogFile("About to start the connection");
 
-                CWApplication oCloseApp = (CWApplication)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E")));
+                CWApplication oCloseApp = new SyvoFen.CWApplication();
                 CWClient sCWClientClose = oCloseApp.Clients.Open(cwConnectString);
 
                 try

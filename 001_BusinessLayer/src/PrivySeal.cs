@@ -269,10 +269,9 @@ namespace BusinessLayer
         {
             try
             {
-                // Creates the working-papers application through COM by class ID; a failure here
+                // Creates the working-papers application; a failure here
                 // leaves sClientPath unchanged.
-                var t = Type.GetTypeFromCLSID(new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E"));
-                var app = (CWApplication)Activator.CreateInstance(t);
+                var app = new CWApplication();
                 string csPath = PsVariables.sPath;
                 // Opens the client file at sPath using fixed "sup"/"sup" credentials; FilePath
                 // becomes the folder prefix for every download.

@@ -31,9 +31,7 @@ namespace BusinessLayer
         {
             string sCWDocName = "";
 
-            SyvoFen.CWApplication syvoFen = (SyvoFen.CWApplication)Activator
-                                                .CreateInstance(Marshal.GetTypeFromCLSID(
-                                                new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E")));
+            SyvoFen.CWApplication syvoFen = new SyvoFen.CWApplication();
 
             SyvoFen.CWClient oClient = CreateoClient(CWFilePath);
             // Keeps only the text before the first dot. For example, "Town.2023.ac" gives "Town".
@@ -106,9 +104,7 @@ namespace BusinessLayer
                 }
                 else
                 {
-                    SyvoFen.CWApplication syvoFen = (SyvoFen.CWApplication)Activator
-                                                        .CreateInstance(Marshal.GetTypeFromCLSID(
-                                                        new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E")));
+                    SyvoFen.CWApplication syvoFen = new SyvoFen.CWApplication();
 
                     SyvoFen.CWClient NewoClient = CreateoClient(CWFilePath, "x");
 
@@ -131,9 +127,7 @@ namespace BusinessLayer
         /// </summary>
         public static void RemoveCVDBValue(string CWFilePath)
         {
-            SyvoFen.CWApplication syvoFen = (SyvoFen.CWApplication)Activator
-                                               .CreateInstance(Marshal.GetTypeFromCLSID(
-                                               new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E")));
+            SyvoFen.CWApplication syvoFen = new SyvoFen.CWApplication();
 
             SyvoFen.CWClient oClient = CreateoClient(CWFilePath, "x");
             try
@@ -266,9 +260,7 @@ namespace BusinessLayer
         {
             try
             {
-                SyvoFen.CWApplication syvoFen = (SyvoFen.CWApplication)Activator
-                                                    .CreateInstance(Marshal.GetTypeFromCLSID(
-                                                    new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E")));
+                SyvoFen.CWApplication syvoFen = new SyvoFen.CWApplication();
 
                 // Only the empty string selects the plain open. A null sTypeOfCall takes the
                 // credentialed branch.
@@ -287,9 +279,7 @@ namespace BusinessLayer
                 // After a failed open, the error is logged and one plain open is retried. If that
                 // retry also fails, its exception reaches the caller.
                 WriteToLogFile(exc.ToString());
-                SyvoFen.CWApplication syvoFen = (SyvoFen.CWApplication)Activator
-                                                    .CreateInstance(Marshal.GetTypeFromCLSID(
-                                                    new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E")));
+                SyvoFen.CWApplication syvoFen = new SyvoFen.CWApplication();
                 return syvoFen.Clients.Open(sPath2File, System.Type.Missing, System.Type.Missing);
             }
 

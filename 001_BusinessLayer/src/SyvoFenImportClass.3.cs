@@ -744,6 +744,87 @@ namespace BusinessLayer
             return myAccDictionary;
         }
 
+        // creating the big import file from the datastrings in the To Be Imported folder
+        public static string MscoaCreateBigImportFile(string sImportLocation, ArrayList aNewDataStrings, string sCurrentYearShort, string CWFilePath, CWClient theClient, string sACCtxtPath)
+        {
+            string sToBeImported = sImportLocation + "To Be Imported\\";
+            string sBigImportFile = sToBeImported + "BigImportFileCY.txt";
+            try
+            {
+                // account number -> segments, and account number -> 5 blocks x 14 periods:
+                // current-year actuals, ORGB, TABB, ADJB and prior year
+                Dictionary<string, string[]> dSegments = new Dictionary<string, string[]>();
+                Dictionary<string, double[]> dAmounts = new Dictionary<string, double[]>();
+                List<string> aAccounts = new List<string>();
+                string[] aBlocks = { "", "ORGB", "TABB", "ADJB" };
+
+                for (int i = 0; i < aNewDataStrings.Count; i++)
+                {
+                    string[] aParts = aNewDataStrings[i].ToString().Split('?');
+                    int iBlock = aParts[3].Trim() == "PY" ? 4 : Math.Max(0, Array.IndexOf(aBlocks, aParts[1].Trim()));
+                    Dictionary<string, string> dAccounts = compareAccounts(aParts[0], sImportLocation, CWFilePath, null);
+                    foreach (string sLine in ReadFromCSVclose(sToBeImported + aParts[0].Trim() + aParts[4].Trim()))
+                    {
+                        string[] aFields = sLine.Split('|');
+                        if (aFields.Length < 10)
+                        {
+                            continue;
+                        }
+                        string sKey = string.Join("~", aFields.Skip(3).Take(6).Select(s => s.Trim()));
+                        string sAccount;
+                        if (!dAccounts.TryGetValue(sKey, out sAccount))
+                        {
+                            continue;
+                        }
+                        if (!dAmounts.ContainsKey(sAccount))
+                        {
+                            aAccounts.Add(sAccount);
+                            dSegments[sAccount] = sKey.Split('~');
+                            dAmounts[sAccount] = new double[70];
+                        }
+                        System.Text.RegularExpressions.Match oMonth = System.Text.RegularExpressions.Regex.Match(aFields[2].Trim(), "M(\\d\\d)$");
+                        int iPeriod = oMonth.Success ? int.Parse(oMonth.Groups[1].Value) : 0;
+                        if (iPeriod <= 13)
+                        {
+                            dAmounts[sAccount][iBlock * 14 + iPeriod] += ConvertStringToDouble(aFields[9].Trim());
+                        }
+                    }
+                }
+
+                // descriptions from the ACC button's export: "id,PY?PY12?description?CY?CY12"
+                Dictionary<string, string> dDescriptions = new Dictionary<string, string>();
+                if (File.Exists(sACCtxtPath))
+                {
+                    foreach (string sLine in File.ReadAllLines(sACCtxtPath))
+                    {
+                        int iComma = sLine.IndexOf(',');
+                        string[] aDesc = iComma < 0 ? new string[0] : sLine.Substring(iComma + 1).Split('?');
+                        if (aDesc.Length > 2)
+                        {
+                            dDescriptions[sLine.Substring(0, iComma).Trim()] = aDesc[2].Trim();
+                        }
+                    }
+                }
+
+                using (StreamWriter sw = new StreamWriter(sBigImportFile, false))
+                {
+                    foreach (string sAccount in aAccounts)
+                    {
+                        string sDescription;
+                        dDescriptions.TryGetValue(sAccount, out sDescription);
+                        sw.WriteLine(sAccount + "|" + (sDescription ?? "") + "|" + string.Join("|", dSegments[sAccount]) + "|" + sCurrentYearShort
+                            + "|" + string.Join("|", dAmounts[sAccount].Select(d => d.ToString())));
+                    }
+                }
+                return sBigImportFile;
+            }
+            catch (Exception e)
+            {
+                WriteToLogFile(e.ToString());
+                throw;
+            }
+        }
+
         public static string mSCOAGetSegmentsPAUD(string sAccNumber, string sCWPath)
         {
             try

@@ -274,7 +274,7 @@ namespace BusinessLayer
 
                 SyvoFenImportClass.WriteToLogFile("About to start the connection");
 
-                CWApplication oCloseApp = (CWApplication)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E")));
+                CWApplication oCloseApp = new SyvoFen.CWApplication();
                 CWClient sCWClientClose = oCloseApp.Clients.Open(sCWPath);
 
                 sCWClientClose.ClientOptions.Layout = "mSCOASpinner";
@@ -603,7 +603,7 @@ namespace BusinessLayer
                 string FinYear = parameters[5];
 
                 //Reset the Syvofen layout
-                CWApplication oCloseApp = (CWApplication)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E")));
+                CWApplication oCloseApp = new SyvoFen.CWApplication();
                 CWClient sCWClientClose = oCloseApp.Clients.Open(cwConnectString);
                 sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
                 sCWClientClose.ClientOptions.Layout = "SANationalTreasury";

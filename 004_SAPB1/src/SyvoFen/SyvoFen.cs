@@ -1,6 +1,5 @@
 namespace SyvoFen
 {
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("5bd17e3f-3eaf-11d3-86ca-00105a22894e", "SyvoFen.CWImportComponents")]
     public enum CWImportComponents
     {
         /// <summary>
@@ -11,7 +10,6 @@ namespace SyvoFen
         icGeneralLedger = 1,
         icAdjustingJournalEntry = 2,
     }
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("5bd17e3f-3eaf-11d3-86ca-00105a22894e", "SyvoFen.CWImportPackage")]
     public enum CWImportPackage
     {
         /// <summary>
@@ -30,7 +28,6 @@ namespace SyvoFen
     [global::System.Reflection.DefaultMemberAttribute("Item")]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     [global::System.Runtime.InteropServices.GuidAttribute("99B39E7F-CD0C-41D0-B1FA-1C13D8D3501E")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     public interface ICWClients : global::System.Collections.IEnumerable
     {
         /// <summary>

@@ -1,0 +1,89 @@
+// Stand-in for Oracle.ManagedDataAccess.Client (no Oracle driver for net48 or Oracle server here).
+// OracleConnection, OracleCommand and OracleDataAdapter hand every call on to PostgreSQL through
+// Npgsql, so the connection string is a PostgreSQL one. Only the members DataLayer calls are here.
+using System.Data;
+using System.Data.Common;
+using Npgsql;
+
+namespace Oracle.ManagedDataAccess.Client
+{
+    public class OracleConnection
+    {
+        internal readonly NpgsqlConnection Inner;
+
+        public OracleConnection(string connectionString)
+        {
+            Inner = new NpgsqlConnection(connectionString);
+        }
+
+        public void Open()
+        {
+            Inner.Open();
+        }
+
+        public void Close()
+        {
+            Inner.Close();
+        }
+
+        public OracleCommand CreateCommand()
+        {
+            return new OracleCommand("", this);
+        }
+    }
+
+    public class OracleCommand
+    {
+        private readonly OracleConnection oConnection;
+
+        public OracleCommand(string commandText, OracleConnection connection)
+        {
+            CommandText = commandText;
+            oConnection = connection;
+        }
+
+        public string CommandText { get; set; }
+
+        public int ExecuteNonQuery()
+        {
+            using (NpgsqlCommand oCmd = new NpgsqlCommand(CommandText, oConnection.Inner))
+            {
+                return oCmd.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// The rows are read at once into memory, so the reader does not hold the connection and
+        /// the caller may run further commands on it while the reader stays open.
+        /// </summary>
+        public DbDataReader ExecuteReader()
+        {
+            DataTable oTable = new DataTable();
+            using (NpgsqlDataAdapter oAdapter = new NpgsqlDataAdapter(CommandText, oConnection.Inner))
+            {
+                oAdapter.Fill(oTable);
+            }
+            return oTable.CreateDataReader();
+        }
+    }
+
+    public class OracleDataAdapter
+    {
+        private readonly string sQuery;
+        private readonly OracleConnection oConnection;
+
+        public OracleDataAdapter(string selectCommandText, OracleConnection connection)
+        {
+            sQuery = selectCommandText;
+            oConnection = connection;
+        }
+
+        public int Fill(DataSet dataSet)
+        {
+            using (NpgsqlDataAdapter oAdapter = new NpgsqlDataAdapter(sQuery, oConnection.Inner))
+            {
+                return oAdapter.Fill(dataSet);
+            }
+        }
+    }
+}

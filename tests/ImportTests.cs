@@ -1,0 +1,63 @@
+using System.Collections;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using BusinessLayer;
+using Xunit;
+
+namespace Tests
+{
+    public class ImportTests
+    {
+        [Fact]
+        public void MscoaDsTestingImportsTheDatastringsIntoTheClient()
+        {
+            string sDir = Helpers.NewFolder();
+            string sClient = Helpers.NewClient(sDir);
+            string sDS = Helpers.NewFolder();
+            File.WriteAllLines(sDS + "A.txt", new[] { "NAT|2021|M05 |P1|F1|I1|U1|C1|R1|100", "NAT|2021|M05 |P1|F1|I1|U1|C1|R1|50", "NAT|2021|M05 |P2|F1|I1|U1|C1|R1|7" });
+            File.WriteAllLines(sDS + "B.txt", new[] { "NAT|2021|M06 |P1|F1|I1|U1|C1|R1|30" });
+            File.WriteAllLines(sDS + "C.txt", new[] { "NAT|2022|PM05 |P1|F1|I1|U1|C1|R1|9" });
+
+            Assert.Equal("true", SyvoFenImportClass.SyvoFenImport(sDS, sClient, "", false, "mSCOA"));
+
+            string sLast = sDir + "script/Datastrings/LastImported/";
+            string[] aBig = File.ReadAllLines(sLast + "BigImportFileCY.txt");
+            string[] aP1 = aBig.Single(l => l.StartsWith(SyvoFenImportClass.CWGUIDMD5("P1~F1~I1~U1~C1~R1") + "|")).Split('|');
+            Assert.Equal(new[] { "P1", "F1", "I1", "U1", "C1", "R1", "2021" }, aP1.Skip(2).Take(7));
+            Assert.Equal(9 + 5 * 14, aP1.Length);
+            Assert.Equal("150", aP1[9 + 5]);
+            Assert.Equal("30", aP1[9 + 6]);
+            Assert.Equal("9", aP1[9 + 14 + 5]);
+            Assert.Equal("7", aBig.Single(l => l.StartsWith(SyvoFenImportClass.CWGUIDMD5("P2~F1~I1~U1~C1~R1") + "|")).Split('|')[14]);
+
+            string[] aImport = Helpers.Lines(sClient, "Import").Single().Split('\t');
+            Assert.EndsWith("BigImportVTBCYBudgetForcastNoPY.vtb", aImport[0]);
+            Assert.Equal("icTrialBalance", aImport[1]);
+            Assert.Equal(aBig.Length, Helpers.Lines(sClient, "ImportLine").Length);
+            Assert.True(File.Exists(sLast + "A.txt") && File.Exists(sLast + "B.txt") && File.Exists(sLast + "C.txt"));
+            Assert.Empty(Directory.GetFiles(sDS));
+
+            Assert.Equal("No Files", SyvoFenImportClass.SyvoFenImport(Helpers.NewFolder(), Helpers.NewClient(Helpers.NewFolder()), "", true, "mSCOA"));
+        }
+
+        [Fact]
+        public void MscoaWorkerCopiesAndImportsTheDatastrings()
+        {
+            string sDir = Helpers.NewFolder();
+            string sClient = Helpers.NewClient(sDir);
+            string sFile = Helpers.NewFolder() + "Actuals.txt";
+            File.WriteAllLines(sFile, new[] { "NAT|2021|M01 |P1|F1|I1|U1|C1|R1|5", "", "NAT|2021|M02 |P1|F1|I1|U1|C1|R1|6" });
+            string[] aInfo = Class1.GetCWinfo(sClient);
+            File.Delete(aInfo[3] + "/dont.txt");
+            int iProgress = 0;
+            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
+            worker.ProgressChanged += (s, e) => iProgress = e.ProgressPercentage;
+
+            Class1.CopyFilesToDir(sFile);
+            Assert.Equal(2, File.ReadAllLines(aInfo[2] + "Actuals.txt").Length);
+            Assert.Equal("Complete", Class1.CallToImportDataStrings(aInfo[1], aInfo[2], aInfo[3], worker));
+            Assert.Single(Helpers.Lines(sClient, "ImportLine"));
+        }
+    }
+}
