@@ -28,6 +28,7 @@ namespace Tests
             {
                 Directory.CreateDirectory(sDir + "script/Datastrings/" + sSub);
             }
+            File.WriteAllLines(sDir + "script/Datastrings/Import Components/SingleImportVTBCY.vtb", new[] { "Current Year Balance_dbt=9,10,11,12,13,14,15,16,17,18,19,20,21,22" });
             return sClient;
         }
 
