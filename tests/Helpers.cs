@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using BusinessLayer;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -30,6 +31,23 @@ namespace Tests
             }
             File.WriteAllLines(sDir + "script/Datastrings/Import Components/SingleImportVTBCY.vtb", new[] { "Current Year Balance_dbt=9,10,11,12,13,14,15,16,17,18,19,20,21,22" });
             return sClient;
+        }
+
+        /// <summary>The length of the code's log (C:\Temp\LogFile.txt) before a test writes to it.</summary>
+        public static int LogLength()
+        {
+            SyvoFenImportClass.WriteToLogFile("test start");
+            return File.ReadAllText(@"C:\Temp\LogFile.txt").Length;
+        }
+
+        public static void CopyFolder(string sFrom, string sTo)
+        {
+            foreach (string sFile in Directory.GetFiles(sFrom, "*", SearchOption.AllDirectories))
+            {
+                string sTarget = sTo + sFile.Substring(sFrom.Length + 1);
+                Directory.CreateDirectory(Path.GetDirectoryName(sTarget));
+                File.Copy(sFile, sTarget);
+            }
         }
 
         /// <summary>The values of the client's lines with this key, e.g. "ImportLine".</summary>

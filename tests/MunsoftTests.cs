@@ -50,11 +50,14 @@ namespace Tests
         public void MunsoftWithoutTheDatabaseImportsNothing()
         {
             string sClient = Helpers.NewClient(Helpers.NewFolder());
+            int iLog = Helpers.LogLength();
 
             Munsoft.Start_Munsoft_Import(Args(sDB.Replace("5432", "1"), sClient, "[NAT_ACTS_1]", "false"));
 
             Assert.Empty(Helpers.Lines(sClient, "ImportLine"));
-            Assert.Contains("No Files to import", File.ReadAllText(@"C:\Temp\LogFile.txt"));
+            string sNew = File.ReadAllText(@"C:\Temp\LogFile.txt").Substring(iLog);
+            Assert.Contains("Npgsql", sNew);
+            Assert.Contains("No Files to import", sNew);
         }
     }
 }

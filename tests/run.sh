@@ -24,7 +24,7 @@ mkdir -p "$OUT/C:/Temp"
 cd "$OUT"
 export MONO_IOMAP=all
 export SYVOFEN_PROGRAMPATH="${SYVOFEN_PROGRAMPATH:-$(mktemp -d)/}"
-xvfb-run -a mono "$PKGS/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" Tests.dll -noappdomain -xml results.xml | grep -v '^\s*at '
+xvfb-run -a mono "$PKGS/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" Tests.dll -noshadow -xml results.xml | grep -v '^\s*at '
 RC=${PIPESTATUS[0]}
 TOTAL=$(grep -o 'total="[0-9]*"' results.xml | head -1 | tr -dc 0-9)
 PASSED=$(grep -o 'passed="[0-9]*"' results.xml | head -1 | tr -dc 0-9)
