@@ -11,12 +11,16 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Runs stubs/Services on 127.0.0.1:5080 with a copy of tests/data/services.</summary>
+    /// <summary>
+    /// Runs stubs/Services on 127.0.0.1:5080 with a copy of tests/data/services, and stubs/SqlServer
+    /// on 127.0.0.1:14330 in front of the PostgreSQL databases that tests/run.sh loads.
+    /// </summary>
     public class ServicesFixture : IDisposable
     {
         public const string sURL = "http://127.0.0.1:5080/";
+        public const string sSqlServer = "127.0.0.1,14330";
         public readonly string sData = Helpers.NewFolder();
-        private readonly Process oService;
+        private readonly Process oService, oSqlServer;
 
         public ServicesFixture()
         {
@@ -28,6 +32,13 @@ namespace Tests
                 WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
             });
             oService.StandardOutput.ReadLine();
+            oSqlServer = Process.Start(new ProcessStartInfo("mono", "SqlServer.exe 14330 \"Host=127.0.0.1;Port=5432\" postgres")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
+            });
+            oSqlServer.StandardOutput.ReadLine();
             WebRequest.RegisterPrefix("https://seals.prod.privyseal.io/", new LocalRoute());
             WebRequest.RegisterPrefix("https://credentials.prod.privyseal.io/", new LocalRoute());
         }
@@ -35,6 +46,7 @@ namespace Tests
         public void Dispose()
         {
             oService.Kill();
+            oSqlServer.Kill();
         }
 
         /// <summary>Sends PrivySeal's download hosts to the stand-in, under a folder named after the host.</summary>

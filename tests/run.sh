@@ -12,8 +12,10 @@ if [ -n "$NEED" ]; then
 fi
 pg_lsclusters -h | while read -r VER NAME _; do pg_ctlcluster "$VER" "$NAME" start 2>/dev/null; done
 su postgres -c "psql -qtc \"SELECT 1 FROM pg_roles WHERE rolname='importcentre'\" | grep -q 1 || psql -qc \"CREATE ROLE importcentre LOGIN SUPERUSER PASSWORD 'importcentre'\"" || exit 1
-su postgres -c "psql -qtc \"SELECT 1 FROM pg_database WHERE datname='munsoft'\" | grep -q 1 || createdb -O importcentre munsoft" || exit 1
-PGPASSWORD=importcentre psql -q -h 127.0.0.1 -U importcentre -d munsoft -f tests/data/munpro.sql >/dev/null || exit 1
+for DB in munsoft:munpro vesta:vesta msdynamics:msdynamics nodynamics:; do
+  su postgres -c "psql -qtc \"SELECT 1 FROM pg_database WHERE datname='${DB%%:*}'\" | grep -q 1 || createdb -O importcentre ${DB%%:*}" || exit 1
+  [ -z "${DB#*:}" ] || PGPASSWORD=importcentre psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U importcentre -d "${DB%%:*}" -f "tests/data/${DB#*:}.sql" >/dev/null || exit 1
+done
 
 dotnet build ImportCentre.sln -c Release -v q -nologo -clp:ErrorsOnly || exit 1
 
