@@ -18,6 +18,7 @@ namespace Tests
             File.WriteAllLines(sDS + "A.txt", new[] { "NAT|2021|M05 |P1|F1|I1|U1|C1|R1|100", "NAT|2021|M05 |P1|F1|I1|U1|C1|R1|50", "NAT|2021|M05 |P2|F1|I1|U1|C1|R1|7" });
             File.WriteAllLines(sDS + "B.txt", new[] { "NAT|2021|M06 |P1|F1|I1|U1|C1|R1|30" });
             File.WriteAllLines(sDS + "C.txt", new[] { "NAT|2022|PM05 |P1|F1|I1|U1|C1|R1|9" });
+            File.WriteAllLines(sDS + "Cred.txt", new[] { "X|2021|M02|B7|1|2|3|4|5|6|7|8|9" });
 
             Assert.Equal("true", SyvoFenImportClass.SyvoFenImport(sDS, sClient, "", false, "mSCOA"));
 
@@ -37,6 +38,7 @@ namespace Tests
             Assert.Equal(aBig.Length, Helpers.Lines(sClient, "ImportLine").Length);
             Assert.True(File.Exists(sLast + "A.txt") && File.Exists(sLast + "B.txt") && File.Exists(sLast + "C.txt"));
             Assert.Empty(Directory.GetFiles(sDS));
+            Assert.Contains("B7//3||3||||||||||||||||||||||", File.ReadAllLines(sDir + "script/Datastrings/LastImported Subledger/BigImportFileSubledger.txt"));
 
             Assert.Equal("No Files", SyvoFenImportClass.SyvoFenImport(Helpers.NewFolder(), Helpers.NewClient(Helpers.NewFolder()), "", true, "mSCOA"));
         }

@@ -125,6 +125,7 @@ Accounts=null;";
                     SetCVDBValue(theClient, "", "", "SubledgerImports", "1", CWFilePath);
                 }
                 WriteToLogFile("writing SubLedger dictionary contents to BigImport file in SubLedger LastImported directory");
+                mSCOACreateSubBigImportFile(MonthlyMovementsDict, sImportLocation);
                 SetCVDBValue(null, "", "", "IMPORTSTATUS", "Step 5 of 13", CWFilePath);
 
                 System.Threading.Thread.Sleep(5000);
