@@ -69,7 +69,7 @@ namespace BusinessLayer
 
                 SyvoFenImportClass.WriteToLogFile("About to start the connection");
 
-                CWApplication oCloseApp = new SyvoFen.CWApplication();
+                CWApplication oCloseApp = new CWApplication();
                 CWClient sCWClientClose = oCloseApp.Clients.Open(cwConnectString);
 
                 try

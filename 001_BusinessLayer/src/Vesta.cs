@@ -274,7 +274,7 @@ namespace BusinessLayer
 
                 SyvoFenImportClass.WriteToLogFile("About to start the connection");
 
-                CWApplication oCloseApp = new SyvoFen.CWApplication();
+                CWApplication oCloseApp = new CWApplication();
                 CWClient sCWClientClose = oCloseApp.Clients.Open(sCWPath);
 
                 sCWClientClose.ClientOptions.Layout = "mSCOASpinner";
@@ -603,7 +603,7 @@ namespace BusinessLayer
                 string FinYear = parameters[5];
 
                 //Reset the Syvofen layout
-                CWApplication oCloseApp = new SyvoFen.CWApplication();
+                CWApplication oCloseApp = new CWApplication();
                 CWClient sCWClientClose = oCloseApp.Clients.Open(cwConnectString);
                 sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
                 sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
