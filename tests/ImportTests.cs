@@ -44,6 +44,46 @@ namespace Tests
         }
 
         [Fact]
+        public void PhoenixImportsFromTheFolderNamedInDSpath()
+        {
+            string sProgramPath = Helpers.NewFolder();
+            System.Environment.SetEnvironmentVariable("SYVOFEN_PROGRAMPATH", sProgramPath);
+            string sClient = Helpers.NewClient(Helpers.NewFolder());
+            string sDS = Helpers.NewFolder();
+            File.WriteAllLines(sDS + "A.txt", new[] { "NAT|2021|M07 |P1|F1|I1|U1|C1|R1|70" });
+            Directory.CreateDirectory(sProgramPath + "Scripts/SA IFRS/Remote Scripts/ImportCentre/Vesta");
+            File.WriteAllLines(sProgramPath + "Scripts/SA IFRS/Remote Scripts/ImportCentre/Vesta/DSpath.txt", new[] { sDS });
+
+            // PHOENIX's steps, as App.Application_StartUp runs them
+            SyvoFenImportClass.SetCVDBValue(SyvoFenImportClass.CreateoClient(sClient, "sup"), "", "", "MSPINNER", "1", sClient);
+            string sPath = SyvoFenImportClass.GetDSPath(new SyvoFen.CWApplication()["ProgramPath"] + @"Scripts\SA IFRS\Remote Scripts\ImportCentre\Vesta\DSpath.txt");
+            Assert.Equal("true", SyvoFenImportClass.SyvoFenImport(sPath, sClient, "", false, "x"));
+            SyvoFenImportClass.RemoveCVDBValue(sClient);
+
+            Assert.Single(Helpers.Lines(sClient, "ImportLine"));
+            Assert.DoesNotContain(Helpers.Lines(sClient, "CV"), l => l.StartsWith("||MSPINNER"));
+        }
+
+        [Fact]
+        public void GenericOpensTheClientAndImportsTheFolder()
+        {
+            string sClient = Helpers.NewClient(Helpers.NewFolder());
+            string sDS = Helpers.NewFolder();
+            File.WriteAllLines(sDS + "A.txt", new[] { "NAT|2021|M08 |P1|F1|I1|U1|C1|R1|80" });
+
+            // GENERIC's steps, as App.Application_StartUp runs them
+            SyvoFenImportClass.RemoveCVDBValue(sClient);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(sClient) { WindowStyle = System.Diagnostics.ProcessWindowStyle.Maximized });
+            System.Diagnostics.Process.Start(sClient);
+            SyvoFenImportClass.SetCVDBValue(SyvoFenImportClass.CreateoClient(sClient, "sup"), "", "", "MSPINNER", "1", sClient);
+            Assert.Equal("true", SyvoFenImportClass.SyvoFenImport(sDS, sClient, "", false, "x"));
+            SyvoFenImportClass.RemoveCVDBValue(sClient);
+
+            Assert.Single(Helpers.Lines(sClient, "ImportLine"));
+            Assert.DoesNotContain(Helpers.Lines(sClient, "CV"), l => l.StartsWith("||MSPINNER"));
+        }
+
+        [Fact]
         public void MscoaWorkerCopiesAndImportsTheDatastrings()
         {
             string sDir = Helpers.NewFolder();
