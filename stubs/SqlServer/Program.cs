@@ -68,7 +68,6 @@ namespace SqlServer
                         case 0x10: if (!Login(aMessage)) return; break;
                         case 0x01: Batch(aMessage); break;
                         case 0x03: Rpc(aMessage); break;
-                        case 0x06: Send(Done(0xFD, 0x20, 0)); break;
                     }
                 }
             }
@@ -221,8 +220,7 @@ namespace SqlServer
         {
             string sSql = Encoding.Unicode.GetString(a, SkipHeaders(a), a.Length - SkipHeaders(a)).Trim();
             Match oName = Regex.Match(sSql, @"^(?:EXEC(?:UTE)?\s+)?([A-Za-z_][A-Za-z0-9_.\[\]]*)$", RegexOptions.IgnoreCase);
-            bool bProc = oName.Success && !Regex.IsMatch(sSql, @"^(COMMIT|ROLLBACK|BEGIN)\b", RegexOptions.IgnoreCase);
-            Run(bProc ? Function(oName.Groups[1].Value) : new NpgsqlCommand(sSql), false);
+            Run(oName.Success ? Function(oName.Groups[1].Value) : new NpgsqlCommand(sSql), false);
         }
 
         private static NpgsqlCommand Function(string sName)
@@ -274,22 +272,15 @@ namespace SqlServer
             }
         }
 
-        /// <summary>Reads one RPC parameter's TYPE_INFO and value: nvarchar/nchar/varchar/char (also PLP) and intn.</summary>
+        /// <summary>Reads one RPC parameter's TYPE_INFO and value: nvarchar or nchar (also PLP).</summary>
         private static object ReadValue(byte[] a, ref int i)
         {
             byte bType = a[i++];
-            if (bType == 0x26)
-            {
-                byte bSize = a[i++], bLength = a[i++];
-                long iValue = bLength == 0 ? 0 : bLength == 1 ? a[i] : bLength == 2 ? BitConverter.ToInt16(a, i) : bLength == 4 ? BitConverter.ToInt32(a, i) : BitConverter.ToInt64(a, i);
-                i += bLength;
-                return bLength == 0 ? null : (object)iValue;
-            }
-            if (bType != 0xE7 && bType != 0xEF && bType != 0xA7 && bType != 0xAF)
+            if (bType != 0xE7 && bType != 0xEF)
             {
                 throw new NotSupportedException("parameter type " + bType);
             }
-            Encoding oEncoding = bType == 0xE7 || bType == 0xEF ? Encoding.Unicode : Encoding.GetEncoding(1252);
+            Encoding oEncoding = Encoding.Unicode;
             ushort iMax = BitConverter.ToUInt16(a, i);
             i += 2 + 5;
             if (iMax != 0xFFFF)
