@@ -15,14 +15,16 @@ namespace Tests
             string sDir = Helpers.NewFolder();
             string sClient = Helpers.NewClient(sDir);
             string sDS = Helpers.NewFolder();
-            File.WriteAllLines(sDS + "A.txt", new[] { "NAT|2021|M05 |P1|F1|I1|U1|C1|R1|100", "NAT|2021|M05 |P1|F1|I1|U1|C1|R1|50", "NAT|2021|M05 |P2|F1|I1|U1|C1|R1|7" });
+            File.WriteAllLines(sDS + "A.txt", new[] { "NAT|2021|M05 |P1|F1|I1|U1|C1|R1|100", "//NAT|2021|M05 |P1|F1|I1|U1|C1|R1|1000", "NAT|2021|M05 |P1|F1|I1|U1|C1|R1|50", "NAT|2021|M05 |P9", "NAT|2021|M05 |P2|F1|I1|U1|C1|R1|7" });
             File.WriteAllLines(sDS + "B.txt", new[] { "NAT|2021|M06 |P1|F1|I1|U1|C1|R1|30" });
             File.WriteAllLines(sDS + "C.txt", new[] { "NAT|2022|PM05 |P1|F1|I1|U1|C1|R1|9" });
             File.WriteAllLines(sDS + "Cred.txt", new[] { "X|2021|M02|B7|1|2|3|4|5|6|7|8|9" });
+            string sLast = sDir + "script/Datastrings/LastImported/";
+            File.WriteAllLines(sLast + "OldA.txt", new[] { "NAT|2021|M05 |P1|F1|I1|U1|C1|R1|900" });
+            File.WriteAllLines(sLast + "OldB.txt", new[] { "NAT|2021|M06 |P1|F1|I1|U1|C1|R1|900" });
 
             Assert.Equal("true", SyvoFenImportClass.SyvoFenImport(sDS, sClient, "", false, "mSCOA"));
 
-            string sLast = sDir + "script/Datastrings/LastImported/";
             string[] aBig = File.ReadAllLines(sLast + "BigImportFileCY.txt");
             string[] aP1 = aBig.Single(l => l.StartsWith(SyvoFenImportClass.CWGUIDMD5("P1~F1~I1~U1~C1~R1") + "|")).Split('|');
             Assert.Equal(new[] { "P1", "F1", "I1", "U1", "C1", "R1", "2021" }, aP1.Skip(2).Take(7));
@@ -37,10 +39,18 @@ namespace Tests
             Assert.Equal("icTrialBalance", aImport[1]);
             Assert.Equal(aBig.Length, Helpers.Lines(sClient, "ImportLine").Length);
             Assert.True(File.Exists(sLast + "A.txt") && File.Exists(sLast + "B.txt") && File.Exists(sLast + "C.txt"));
+            Assert.False(File.Exists(sLast + "OldA.txt") || File.Exists(sLast + "OldB.txt"));
+            Assert.Contains("||SubledgerImports\t1", Helpers.Lines(sClient, "CV"));
             Assert.Empty(Directory.GetFiles(sDS));
             Assert.Contains("B7//3||3||||||||||||||||||||||", File.ReadAllLines(sDir + "script/Datastrings/LastImported Subledger/BigImportFileSubledger.txt"));
 
-            Assert.Equal("No Files", SyvoFenImportClass.SyvoFenImport(Helpers.NewFolder(), Helpers.NewClient(Helpers.NewFolder()), "", true, "mSCOA"));
+            string sEmpty = Helpers.NewClient(Helpers.NewFolder());
+            Assert.Equal("No Files", SyvoFenImportClass.SyvoFenImport(Helpers.NewFolder(), sEmpty, "", true, "mSCOA"));
+            Assert.DoesNotContain(Helpers.Lines(sEmpty, "CV"), l => l.StartsWith("||SubledgerImports"));
+
+            string sSubOnly = Helpers.NewFolder();
+            File.WriteAllLines(sSubOnly + "Cred.txt", new[] { "X|2021|M02|B7|1|2|3|4|5|6|7|8|9" });
+            Assert.Equal("true", SyvoFenImportClass.SyvoFenImport(sSubOnly, Helpers.NewClient(Helpers.NewFolder()), "", false, "mSCOA"));
         }
 
         [Fact]
@@ -74,7 +84,6 @@ namespace Tests
             // GENERIC's steps, as App.Application_StartUp runs them
             SyvoFenImportClass.RemoveCVDBValue(sClient);
             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(sClient) { WindowStyle = System.Diagnostics.ProcessWindowStyle.Maximized });
-            System.Diagnostics.Process.Start(sClient);
             SyvoFenImportClass.SetCVDBValue(SyvoFenImportClass.CreateoClient(sClient, "sup"), "", "", "MSPINNER", "1", sClient);
             Assert.Equal("true", SyvoFenImportClass.SyvoFenImport(sDS, sClient, "", false, "x"));
             SyvoFenImportClass.RemoveCVDBValue(sClient);

@@ -57,7 +57,7 @@ namespace Tests
             Assert.Empty(Helpers.Lines(sClient, "ImportLine"));
             string sNew = File.ReadAllText(@"C:\Temp\LogFile.txt").Substring(iLog);
             Assert.Contains("Npgsql", sNew);
-            Assert.Contains("No Files to import", sNew);
+            Assert.DoesNotContain("Start of Full integration", sNew);
         }
     }
 }

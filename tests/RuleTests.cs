@@ -32,6 +32,7 @@ namespace Tests
             string sDir = Helpers.NewFolder();
             File.WriteAllLines(sDir + "Single.vtb", new[] { "[Layout]", "Current Year Balance_dbt = 9,10,11,12,13,14,15,16,17,18,19,20,21,22", "Current Year Balance_poscred=1,1,1,1,1,1,1,1,1,1,1,1,1,1", "Delimiter = |" });
             SyvoFenImportClass.MSCOADynamicallyChangeVTB(sDir + "Single.vtb", 7, sDir + "Modified.vtb");
+            SyvoFenImportClass.MSCOADynamicallyChangeVTB(sDir + "Single.vtb", 7, sDir + "Modified.vtb");
             Assert.Equal(new[] { "[Layout]", "Current Year Balance_dbt=-1,-1,-1,-1,-1,-1,-1,16,-1,-1,-1,-1,-1,-1", "Current Year Balance_poscred=0,0,0,0,0,0,0,1,0,0,0,0,0,0", "Delimiter=|" },
                 File.ReadAllLines(sDir + "Modified.vtb"));
 

@@ -7,6 +7,7 @@ using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using BusinessLayer;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests
@@ -117,8 +118,9 @@ namespace Tests
                     Control<Button>(oConfig, "btnSave").PerformClick();
                 }
                 Assert.True(GlobalVariables.ITSTxtResult);
-                Assert.Contains("currentyractual|http://127.0.0.1:5080/ords/webrest/syvofen/cyrcurract",
-                    File.ReadAllText(sProgramPath + "Scripts/SA IFRS/HTML/DirectImport/ITS2/3.0/Endpoints.txt"));
+                string sEndpoints = File.ReadAllText(sProgramPath + "Scripts/SA IFRS/HTML/DirectImport/ITS2/3.0/Endpoints.txt");
+                Assert.Contains("currentyractual|http://127.0.0.1:5080/ords/webrest/syvofen/cyrcurract", sEndpoints);
+                Assert.Contains("priorprioryractual|http://127.0.0.1:5080/ords/webrest/syvofen/priorpriorcyract", sEndpoints);
 
                 Assert.Equal("Import completed", ItsImport(sClient, "itsuser", "itspass"));
                 string[] aLine = File.ReadAllLines(sDir + "script/DataStrings/ITS/ITSBigImport.txt").Single().Split('|');
@@ -130,7 +132,7 @@ namespace Tests
 
                 string sOther = Helpers.NewClient(Helpers.NewFolder());
                 GlobalVariables.sPath = sOther;
-                ItsImport(sOther, "itsuser", "wrong");
+                Assert.Equal("Import failed", ItsImport(sOther, "itsuser", "wrong"));
                 Assert.Empty(Helpers.Lines(sOther, "ImportLine"));
             }
             finally
@@ -194,6 +196,16 @@ namespace Tests
             string sNew = File.ReadAllText(@"C:\Temp\LogFile.txt").Substring(iLog);
             Assert.Contains("Unknown token", sNew);
             Assert.DoesNotContain("About to start the connection", sNew);
+
+            Vesta.Start_Vesta_Import(new[] { "VESTA", ServicesFixture.sURL + "nosuch/", "x" });
+            Assert.Contains("The configuration request failed", File.ReadAllText(@"C:\Temp\LogFile.txt").Substring(iLog));
+
+            string sClient = Helpers.NewClient(Helpers.NewFolder());
+            JObject oConfig = JObject.Parse(File.ReadAllText(oServices.sData + "vesta.json"));
+            oConfig["vesta-noviews"] = new JObject { ["Authenticate"] = "True", ["CWPath"] = sClient };
+            File.WriteAllText(oServices.sData + "vesta.json", oConfig.ToString());
+            Vesta.Start_Vesta_Import(new[] { "VESTA", ServicesFixture.sURL + "vesta/config/", "vesta-noviews" });
+            Assert.Equal(new[] { "SANationalTreasury" }, Helpers.Lines(sClient, "Layout"));
         }
     }
 }

@@ -18,12 +18,12 @@ namespace Tests
             oServices = fixture;
         }
 
-        private void VestaConfig(string sToken, string sClient, string sPassword)
+        private void VestaConfig(string sToken, string sClient, string sPassword, string sViews = "[view_MSCOASTRINGS_NAT_ACCTS]")
         {
             JObject oConfig = JObject.Parse(File.ReadAllText(oServices.sData + "vesta.json"));
             oConfig[sToken] = new JObject
             {
-                ["Authenticate"] = "True", ["CWPath"] = sClient, ["Views"] = "[view_MSCOASTRINGS_NAT_ACCTS]", ["Document"] = "[AFS]", ["Year"] = "2021",
+                ["Authenticate"] = "True", ["CWPath"] = sClient, ["Views"] = sViews, ["Document"] = "[AFS]", ["Year"] = "2021",
                 ["DataSource"] = ServicesFixture.sSqlServer, ["InitialCatalog"] = "vesta", ["UserID"] = "importcentre", ["Password"] = sPassword
             };
             File.WriteAllText(oServices.sData + "vesta.json", oConfig.ToString());
@@ -55,6 +55,10 @@ namespace Tests
 
             Assert.Empty(Helpers.Lines(sClient, "ImportLine"));
             Assert.Equal(new[] { "SANationalTreasury" }, Helpers.Lines(sClient, "Layout"));
+
+            VestaConfig("vesta-half", sClient, "importcentre", "[view_MSCOASTRINGS_NAT_ACCTS,no_such_view]");
+            Vesta.Start_Vesta_Import(new[] { "VESTA", ServicesFixture.sURL + "vesta/config/", "vesta-half" });
+            Assert.Empty(Helpers.Lines(sClient, "ImportLine"));
         }
 
         [Fact]
@@ -83,6 +87,7 @@ namespace Tests
 
             Assert.Equal("complete", MsDynamicsImport(sClient, "msdynamics", false, false));
             string[] aImport = File.ReadAllLines(sDir + "script/MSDynamics VTB/Import.txt");
+            Assert.Single(aImport, l => l.StartsWith("1000|"));
             Assert.Contains("1000|Bank|" + string.Join("|", Enumerable.Repeat("10", 12)) + "|" + string.Join("|", Enumerable.Repeat("5", 12)) + "|" + sZeros, aImport);
             Assert.Contains("1100|Debtors|" + sZeros + "|1|" + string.Join("|", Enumerable.Repeat("0", 11)) + "|" + sZeros, aImport);
             Assert.Contains("4000|Sales|" + string.Join("|", Enumerable.Repeat("1", 12)) + "|" + string.Join("|", Enumerable.Repeat("2", 12)) + "|" + sZeros, aImport);

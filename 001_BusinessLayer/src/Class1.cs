@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Reflection;
 using System.ComponentModel;
+using System.Configuration;
 using SyvoFen;
 
 namespace BusinessLayer
@@ -16,7 +17,7 @@ namespace BusinessLayer
 
             var appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
-            CWClient openedClient = objCWApplicationClass.Clients.Open(sPath, "sup", "sup");
+            CWClient openedClient = objCWApplicationClass.Clients.Open(sPath, ConfigurationManager.AppSettings["SyvoFenUser"], ConfigurationManager.AppSettings["SyvoFenPassword"]);
             // Returns an array of the client profile name, the client file name, the Datastrings
             // folder beside the executable with a trailing backslash, and the executable folder.
             return new string[] { openedClient.ClientProfile.Name, openedClient.FileName, appPath + "\\Datastrings\\", appPath };
@@ -77,17 +78,17 @@ namespace BusinessLayer
                 dontFileExists = File.Exists(path + "\\dont.txt");
                 if (result == "true")
                 {
-                    File.Create(path + "\\dont.txt");
+                    File.Create(path + "\\dont.txt").Close();
                     return "Complete";
                 }
                 if (result == "false")
                 {
-                    File.Create(path + "\\dont.txt");
+                    File.Create(path + "\\dont.txt").Close();
                     return "false";
                 }
                 if (result == "No Files")
                 {
-                    File.Create(path + "\\dont.txt");
+                    File.Create(path + "\\dont.txt").Close();
                     return result;
                 }
             }

@@ -69,16 +69,14 @@ namespace BusinessLayer
                     return json;
                 }
 
-                return JObject.Parse(@"{
-                        items: []
-                    }");
+                // A refused or failed call ends the import instead of reading as an empty list.
+                throw new Exception("ITS request failed: " + (int)response.StatusCode + " " + response.StatusDescription + response.ErrorMessage);
 
             }
-            catch (Exception )
+            catch (Exception ex)
             {
-                return JObject.Parse(@"{
-                    items: []
-                }");
+                SyvoFenImportClass.WriteToLogFile(ex.ToString());
+                throw;
             }
 
 
@@ -109,9 +107,9 @@ namespace BusinessLayer
                         Directory.CreateDirectory(sFilePathName);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    SyvoFenImportClass.WriteToLogFile(ex.ToString());
                 }
 
 
@@ -194,6 +192,7 @@ namespace BusinessLayer
                         for (int j = 0; j < countJSON; j++)
                         {
                             startYear = endYear;
+                            sData = ITSEndpointArrSplit[0].ToString().Trim();
                             var pYear = json["items"][j]["finyr"].ToString().Trim();
                             if (int.Parse(pYear) == int.Parse(startYear) && sData != "currentyractual" && sData != "currentyrbudget")
                             {
@@ -235,7 +234,7 @@ namespace BusinessLayer
 
                             if (int.Parse(pYear) == int.Parse(startYear) - 2)
                             {
-                                if (sData == "priorprioryractual" || sData == "priorprioryractual")
+                                if (sData == "priorprioryractual" || sData == "priorprioryrbudget")
                                 {
                                     startYear = (int.Parse(startYear) - 2).ToString();
 
@@ -592,7 +591,7 @@ namespace BusinessLayer
 
                 File.AppendAllText(EndPath, "priorprioryrbudget|" + URL + ":" + PortNr + "/ords/webrest/syvofen/priorpriorcyrbudg" + "\r");
 
-                File.AppendAllText(EndPath, "currentyrcommit|" + URL + ":" + PortNr + "/ords/webrest/syvofen/cyrcurrcommit" + "\r");
+                File.AppendAllText(EndPath, "priorprioryractual|" + URL + ":" + PortNr + "/ords/webrest/syvofen/priorpriorcyract" + "\r");
 
                 File.AppendAllText(EndPath, "prioryrbudget|" + URL + ":" + PortNr + "/ords/webrest/syvofen/priorcyrbudg" + "\r");
 

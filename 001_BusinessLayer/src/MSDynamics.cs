@@ -4,6 +4,7 @@ using System.Text;
 using System.Data;
 using System.IO;
 using System.ComponentModel;
+using System.Configuration;
 using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using DataLayer;
 
@@ -23,7 +24,7 @@ namespace BusinessLayer
                 string sPwrd = parameters[5];
                 SyvoFenImportClass.WriteToLogFile("Start of MSDynamics Import");
                 SyvoFen.CWApplication cwApp = new SyvoFen.CWApplication();
-                SyvoFen.CWClient cwClient = cwApp.Clients.Open(sFilePath, "sup", "sup");
+                SyvoFen.CWClient cwClient = cwApp.Clients.Open(sFilePath, ConfigurationManager.AppSettings["SyvoFenUser"], ConfigurationManager.AppSettings["SyvoFenPassword"]);
                 string CWResultsFolder = cwClient.FilePath + $"script\\MSDynamics VTB";
                 string sAppPath = cwApp["ProgramPath"] + $"Scripts\\SA IFRS\\Remote Scripts\\ImportCentre\\MSDynamics";
                 string sFilePathTxt = (CWResultsFolder + $"\\Import.txt");
@@ -81,6 +82,7 @@ namespace BusinessLayer
                             }
                         }
                         SyvoFenImportClass.WriteToLogFile($"Done running:" + Procname);
+                        sqlConn.Close();
 
 
                         DataLayer.SQLConnectionClass sqlstuff;
@@ -118,6 +120,7 @@ namespace BusinessLayer
 
                         //Stored Proc Gets data from DB and adds it to a dataset
                         DataSet data = sqlstuff.SQLDataReaderStoredProc(falseProcname, SqlCon);
+                        sqlstuff.CloseConnection(SqlCon);
                         SyvoFenImportClass.WriteToLogFile($"Data retrieved from the database2");
                         SyvoFenImportClass.WriteToLogFile($"data2 row count" + data.Tables.Count);
                         for (; data2a < data.Tables.Count; data2a++)
@@ -225,6 +228,7 @@ namespace BusinessLayer
                                         ii++;
                                     }
                                 }
+                                else
                                 foreach (DataRow r in data2.Tables[i].Rows)
                                 {
                                     sw.WriteLine($"{r["G_L Account No_"]?.ToString()}" + "|" + $"{r["Description"]?.ToString()}" + "|" + $"{r["CYM01"]?.ToString()}" + "|" + $"{r["CYM02"]?.ToString()}" + "|" + $"{r["CYM03"]?.ToString()}" + "|" + $"{r["CYM04"]?.ToString()}" + "|" + $"{r["CYM05"]?.ToString()}" + "|" + $"{r["CYM06"]?.ToString()}" + "|" + $"{r["CYM07"]?.ToString()}" + "|" + $"{r["CYM08"]?.ToString()}" + "|" + $"{r["CYM09"]?.ToString()}" + "|" + $"{r["CYM10"]?.ToString()}" + "|" + $"{r["CYM11"]?.ToString()}" + "|" + $"{r["CYM12"]?.ToString()}" + "|" + $"{r["PYM01"]?.ToString()}" + "|" + $"{r["PYM02"]?.ToString()}" + "|" + $"{r["PYM03"]?.ToString()}" + "|" + $"{r["PYM04"]?.ToString()}" + "|" + $"{r["PYM05"]?.ToString()}" + "|" + $"{r["PYM06"]?.ToString()}" + "|" + $"{r["PYM07"]?.ToString()}" + "|" + $"{r["PYM08"]?.ToString()}" + "|" + $"{r["PYM09"]?.ToString()}" + "|" + $"{r["PYM10"]?.ToString()}" + "|" + $"{r["PYM11"]?.ToString()}" + "|" + $"{r["PYM12"]?.ToString()}" + "|" + $"{r["P2YM01"]?.ToString()}" + "|" + $"{r["P2YM02"]?.ToString()}" + "|" + $"{r["P2YM03"]?.ToString()}" + "|" + $"{r["P2YM04"]?.ToString()}" + "|" + $"{r["P2YM05"]?.ToString()}" + "|" + $"{r["P2YM06"]?.ToString()}" + "|" + $"{r["P2YM07"]?.ToString()}" + "|" + $"{r["P2YM08"]?.ToString()}" + "|" + $"{r["P2YM09"]?.ToString()}" + "|" + $"{r["P2YM10"]?.ToString()}" + "|" + $"{r["P2YM11"]?.ToString()}" + "|" + $"{r["P2YM12"]?.ToString()}");
@@ -390,7 +394,7 @@ namespace BusinessLayer
             try
             {
                 SyvoFen.CWApplication cwApp = new SyvoFen.CWApplication();
-                SyvoFen.CWClient cwClient = cwApp.Clients.Open(CWFilePath, "sup", "sup");
+                SyvoFen.CWClient cwClient = cwApp.Clients.Open(CWFilePath, ConfigurationManager.AppSettings["SyvoFenUser"], ConfigurationManager.AppSettings["SyvoFenPassword"]);
                 SyvoFen.CWImport cwImp = cwClient.get_Import(SyvoFen.CWImportPackage.ipASCII);
                 if(cwImp != null)
                 {
@@ -407,6 +411,7 @@ namespace BusinessLayer
             catch (Exception e)
             {
                 SyvoFenImportClass.WriteToLogFile(e.ToString());
+                throw;
             }
         }
 

@@ -46,7 +46,7 @@ namespace BusinessLayer
                 }
 
                 string strNewFilePath = cwConnectString;
-                strNewFilePath = strNewFilePath.Split('.')[0];
+                strNewFilePath = Path.ChangeExtension(strNewFilePath, null);
       
                 string strLogFilePath = strNewFilePath + "importcenter.txt";
                 strNewFilePath = strNewFilePath + "DataStrings";
@@ -57,7 +57,6 @@ namespace BusinessLayer
                 ProcessStartInfo processInfo = new ProcessStartInfo(cwConnectString);
                 processInfo.WindowStyle = ProcessWindowStyle.Maximized;
                 Process.Start(processInfo);
-                Process.Start(cwConnectString);
 
                 string strPath = strNewFilePath;
 
@@ -223,6 +222,9 @@ namespace BusinessLayer
                     NotifyIcon oNotifyIcon = SyvoFenImportClass.DisplayNotifications("Error", "Error Connecting to database");
                     SyvoFenImportClass.WriteToLogFile(ex.ToString());
                     SyvoFenImportClass.dispose(oNotifyIcon);
+                    // The import does not run on data files that the error left empty or incomplete.
+                    SyvoFenImportClass.RemoveCVDBValue(cwConnectString);
+                    return;
                 }
 
                 //Import values into files.
@@ -263,7 +265,6 @@ namespace BusinessLayer
                     {
                         NotifyIcon oNotifyIconEnd = SyvoFenImportClass.DisplayNotifications("SyvoFen Synchronization Error", "Data has not been synchronized");
                         SyvoFenImportClass.dispose(oNotifyIconEnd);
-                        SyvoFenImportClass.OpenCVDocument(cwConnectString, cwDocuments);
                         SyvoFenImportClass.OpenCVDocument(cwConnectString, cwDocuments);
                     }
                 }

@@ -2,6 +2,7 @@ using SyvoFen;
 using Newtonsoft.Json.Linq;
 using RestSharp;
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -48,9 +49,10 @@ namespace BusinessLayer
                 // The JSON is built by string concatenation, so a quote or backslash in either
                 // value would produce an invalid body.
                 request.AddParameter("application/vnd.api+json", "{\r\n  \"email_address\": \"" + username + "\",\r\n  \"password\": \"" + password + "\"\r\n}", ParameterType.RequestBody);
+                // The earlier token is dropped first, so after a failed sign-in the later calls
+                // are refused instead of running with it.
+                PsVariables.sToken = null;
                 IRestResponse response = client.Execute(request);
-                // On failure sToken keeps whatever it held before, and every later call sends that
-                // value as its bearer token.
                 if (response.IsSuccessful == true)
                 {
                     // Reads data.attributes.token; a missing key throws here and ends up in the
@@ -273,9 +275,9 @@ namespace BusinessLayer
                 // leaves sClientPath unchanged.
                 var app = new CWApplication();
                 string csPath = PsVariables.sPath;
-                // Opens the client file at sPath using fixed "sup"/"sup" credentials; FilePath
+                // Opens the client file at sPath with the credentials in the settings; FilePath
                 // becomes the folder prefix for every download.
-                var connection = ((ICWClients)app.Clients).Open(csPath, "sup", "sup");
+                var connection = ((ICWClients)app.Clients).Open(csPath, ConfigurationManager.AppSettings["SyvoFenUser"], ConfigurationManager.AppSettings["SyvoFenPassword"]);
                 PsVariables.sClientPath = connection.FilePath;
             }
             catch (Exception er)
@@ -297,10 +299,12 @@ namespace BusinessLayer
         {
             try
             {
-                WebClient webClient = new WebClient();
                 // The target path is a plain concatenation, so sClientPath has to end with a
-                // separator. The WebClient is never disposed.
-                webClient.DownloadFile("https://seals.prod.privyseal.io/" + PsVariables.holding_ID, PsVariables.sClientPath + PsVariables.sPng);
+                // separator.
+                using (WebClient webClient = new WebClient())
+                {
+                    webClient.DownloadFile("https://seals.prod.privyseal.io/" + PsVariables.holding_ID, PsVariables.sClientPath + PsVariables.sPng);
+                }
             }
             catch (Exception er)
             {
@@ -322,10 +326,12 @@ namespace BusinessLayer
         {
             try
             {
-                WebClient webClient = new WebClient();
                 // Saved under the sSvg name; the QR endpoint is on the seals host, not the
                 // credentials API.
-                webClient.DownloadFile("https://seals.prod.privyseal.io/qrcode/" + PsVariables.holding_ID, PsVariables.sClientPath + PsVariables.sSvg);
+                using (WebClient webClient = new WebClient())
+                {
+                    webClient.DownloadFile("https://seals.prod.privyseal.io/qrcode/" + PsVariables.holding_ID, PsVariables.sClientPath + PsVariables.sSvg);
+                }
             }
             catch (Exception er)
             {
@@ -346,9 +352,11 @@ namespace BusinessLayer
         {
             try
             {
-                WebClient webClient = new WebClient();
                 // This is the only download that uses the credentials host with a type=pdf query.
-                webClient.DownloadFile("https://credentials.prod.privyseal.io/" + PsVariables.holding_ID + "?type=pdf", PsVariables.sClientPath + PsVariables.sPdf);
+                using (WebClient webClient = new WebClient())
+                {
+                    webClient.DownloadFile("https://credentials.prod.privyseal.io/" + PsVariables.holding_ID + "?type=pdf", PsVariables.sClientPath + PsVariables.sPdf);
+                }
             }
             catch (Exception er)
             {
@@ -455,11 +463,14 @@ namespace BusinessLayer
                 // Resolves the client folder first, because all three downloads write into
                 // sClientPath.
                 Get_ClientPath("", "");
+                // Files from an earlier run are removed first, so only this run's downloads pass
+                // the check below.
+                File.Delete(PsVariables.sClientPath + PsVariables.sPng);
+                File.Delete(PsVariables.sClientPath + PsVariables.sSvg);
+                File.Delete(PsVariables.sClientPath + PsVariables.sPdf);
                 Get_HoldingSealImage("", "");
                 Get_HoldingQRCode("", "");
                 Get_HoldingCredentialPDF("", "");
-                // Checks for each file by name only, so files left over from an earlier run would
-                // also pass this test.
                 if (File.Exists(PsVariables.sClientPath + PsVariables.sPng) && File.Exists(PsVariables.sClientPath + PsVariables.sSvg) && File.Exists(PsVariables.sClientPath + PsVariables.sPdf))
                 {
                     // Done.txt sits next to the executing assembly and is created on both
@@ -491,14 +502,12 @@ namespace BusinessLayer
             string myDocuments = @"C:\Temp\";
             if (Directory.Exists(myDocuments))
             {
-                // Lines end with a bare carriage return and no line feed, so some viewers show the
-                // whole log as a single line.
-                File.AppendAllText(folderpath, System.DateTime.Now.ToString() + " :   " + status + "\r");
+                File.AppendAllText(folderpath, System.DateTime.Now.ToString() + " :   " + status + "\r\n");
             }
             else
             {
                 Directory.CreateDirectory(myDocuments);
-                File.AppendAllText(folderpath, System.DateTime.Now.ToString() + " :   " + status + "\r");
+                File.AppendAllText(folderpath, System.DateTime.Now.ToString() + " :   " + status + "\r\n");
             }
         }
         #endregion

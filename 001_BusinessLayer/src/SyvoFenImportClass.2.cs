@@ -184,8 +184,7 @@ namespace BusinessLayer
         }
         /// <summary>
         /// Appends one timestamped line to a fixed log file and creates C:\Temp first when it is
-        /// missing. Lines end with "\r" only, so editors that expect "\r\n" may show the log as one
-        /// line.
+        /// missing. Each line ends with "\r\n".
         /// </summary>
         public static void WriteToLogFile(string status)
         {
@@ -195,12 +194,12 @@ namespace BusinessLayer
             if (Directory.Exists(dpath))
             {
                 // The timestamp uses the current culture's date format.
-                File.AppendAllText(path, DateTime.Now.ToString() + " :   " + status + "\r");
+                File.AppendAllText(path, DateTime.Now.ToString() + " :   " + status + "\r\n");
             }
             else
             {
                 Directory.CreateDirectory(dpath);
-                File.AppendAllText(path, DateTime.Now.ToString() + " :   " + status + "\r");
+                File.AppendAllText(path, DateTime.Now.ToString() + " :   " + status + "\r\n");
             }
 
 
@@ -539,9 +538,8 @@ namespace BusinessLayer
 
                     }
 
-                    // The reader stays open until one of the branches closes it. Close must come
-                    // before deleting or moving the file, because the open stream would block
-                    // that.
+                    // The branches close the reader before deleting or moving the file, because the
+                    // open stream would block that; a file that no branch moves is closed after them.
                     for (int i = 0; i < aFilesToCopy.Count; i++)
                     {
                         string sFileName = aFilesToCopy[i].ToString().Split('?')[0].Trim() + ".txt";
@@ -759,6 +757,7 @@ namespace BusinessLayer
 
 
                         }
+                        sr.Close();
 
                     }
 

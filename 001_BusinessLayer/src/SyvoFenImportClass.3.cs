@@ -426,41 +426,41 @@ namespace BusinessLayer
                 // file is not guaranteed to follow insertion.
                 System.Collections.IDictionaryEnumerator dictionaryEnumerator = (System.Collections.IDictionaryEnumerator)dSubDictionary.GetEnumerator();
 
-                // If WriteLine throws, Close is never reached and the writer is left open until it
-                // is collected. The exception is logged and rethrown.
-                System.IO.StreamWriter file2 = new System.IO.StreamWriter(sItem2);
-                while (dictionaryEnumerator.MoveNext())
+                // The exception is logged and rethrown.
+                using (System.IO.StreamWriter file2 = new System.IO.StreamWriter(sItem2))
                 {
-                    // Each line is the key followed by 24 '|' separated fields: twelve
-                    // current-year slots M01..M12, then twelve prior-year slots M01PY..M12PY,
-                    // giving 25 fields in all.
-                    file2.WriteLine(dictionaryEnumerator.Key
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M01
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M02
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M03
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M04
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M05
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M06
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M07
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M08
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M09
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M10
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M11
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M12
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M01PY
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M02PY
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M03PY
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M04PY
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M05PY
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M06PY
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M07PY
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M08PY
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M09PY
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M10PY
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M11PY
-                        + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M12PY);
+                    while (dictionaryEnumerator.MoveNext())
+                    {
+                        // Each line is the key followed by 24 '|' separated fields: twelve
+                        // current-year slots M01..M12, then twelve prior-year slots M01PY..M12PY,
+                        // giving 25 fields in all.
+                        file2.WriteLine(dictionaryEnumerator.Key
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M01
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M02
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M03
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M04
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M05
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M06
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M07
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M08
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M09
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M10
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M11
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M12
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M01PY
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M02PY
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M03PY
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M04PY
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M05PY
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M06PY
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M07PY
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M08PY
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M09PY
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M10PY
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M11PY
+                            + "|" + ((BusinessLayer.MonthlyMovements)dictionaryEnumerator.Value).M12PY);
+                    }
                 }
-                file2.Close();
                 return sItem2;
             }
             catch (Exception e)
@@ -508,14 +508,17 @@ namespace BusinessLayer
                             WriteToLogFile(e.ToString());
                             continue;
                         }
-                        // Splitting the first line needs at least three '|' fields. A shorter line
-                        // throws past the inner catches into the outer one, which returns the
-                        // entries gathered so far.
+                        // A first line with fewer than three '|' fields, or a header whose second
+                        // line is missing or shorter, is logged and the file skipped.
+                        if (sFirstLine.Split('|').Length < 3 || (sFirstLine.StartsWith("FORM|YEAR END|MUNCDE") && (File.ReadLines(sDataString).ElementAtOrDefault(1) ?? "").Split('|').Length < 3))
+                        {
+                            WriteToLogFile("Skipped: " + sDataString);
+                            continue;
+                        }
                         sFileYear = sFirstLine.Split('|')[1].Trim();
                         sMunCode = sFirstLine.Split('|')[2].Trim();
                         sYear = year;
-                        // This is the second line, used when the first line is a header. It is
-                        // null for a one-line file, and the Split below would then throw.
+                        // This is the second line, used when the first line is a header.
                         string temp = File.ReadLines(sDataString).ElementAtOrDefault(1);
                         sCYPY = "";
                         // Fields 0 to 2 joined with no separator are compared with "FORMYEAR
@@ -641,9 +644,8 @@ namespace BusinessLayer
         // get MS dynmics mapping and create a txt file for it return a bool
         public static bool GetMSDynamicsMapping(System.IO.StreamReader aAccNumbers, SyvoFen.CWClient oClient, string sTxtFile)
         {
-            // The method returns true only when no account had a non-empty mapping. It also
-            // returns true if an exception is thrown before any mapping is written, since errors
-            // are only logged.
+            // The method returns true only when no account had a non-empty mapping. An error is
+            // logged and rethrown.
             bool result = true;
             try
             {
@@ -653,44 +655,45 @@ namespace BusinessLayer
                 }
                 SyvoFen.CWAccounts oAccounts = oClient.get_Accounts(SyvoFen.CWGetAccountsType.gatAccount);
                 // The writer opens in append mode, but the file was just deleted, so each call
-                // starts it empty. An exception before Close leaves it open.
-                System.IO.StreamWriter mmSCOAFile = new System.IO.StreamWriter(sTxtFile, true);
-
-                while (!aAccNumbers.EndOfStream)
+                // starts it empty.
+                using (System.IO.StreamWriter mmSCOAFile = new System.IO.StreamWriter(sTxtFile, true))
                 {
-                    string sAccNumber = aAccNumbers.ReadLine();
-                    // Only the text before the first '|' is looked up, but the whole input line is
-                    // written out, with "|mapping" added when a mapping exists.
-                    string sNewAccNumber = sAccNumber.Split('|')[0];
-                    SyvoFen.CWAccount oAccount = oAccounts.Get(sNewAccNumber);
-                    if (oAccount != null)
+                    while (!aAccNumbers.EndOfStream)
                     {
-                        string vDynMapping = oAccount.Groupings.Mapping.Trim().ToString();
-                        if (vDynMapping != "")
+                        string sAccNumber = aAccNumbers.ReadLine();
+                        // Only the text before the first '|' is looked up, but the whole input line is
+                        // written out, with "|mapping" added when a mapping exists.
+                        string sNewAccNumber = sAccNumber.Split('|')[0];
+                        SyvoFen.CWAccount oAccount = oAccounts.Get(sNewAccNumber);
+                        if (oAccount != null)
                         {
-                            string sFileAccNo = sAccNumber + "|" + vDynMapping;
-                            mmSCOAFile.WriteLine(sFileAccNo);
-                            result = false;
+                            string vDynMapping = oAccount.Groupings.Mapping.Trim().ToString();
+                            if (vDynMapping != "")
+                            {
+                                string sFileAccNo = sAccNumber + "|" + vDynMapping;
+                                mmSCOAFile.WriteLine(sFileAccNo);
+                                result = false;
+                            }
+                            else
+                            {
+                                // Accounts with no mapping, and numbers not found in the working
+                                // paper, are still written unchanged, so the output has one line per
+                                // input line.
+                                mmSCOAFile.WriteLine(sAccNumber);
+                            }
                         }
                         else
                         {
-                            // Accounts with no mapping, and numbers not found in the working
-                            // paper, are still written unchanged, so the output has one line per
-                            // input line.
                             mmSCOAFile.WriteLine(sAccNumber);
                         }
                     }
-                    else
-                    {
-                        mmSCOAFile.WriteLine(sAccNumber);
-                    }
                 }
-                mmSCOAFile.Close();
                 oAccounts = null;
             }
             catch (Exception e)
             {
                 WriteToLogFile(e.ToString());
+                throw;
             }
             return result;
         }
@@ -714,19 +717,17 @@ namespace BusinessLayer
                     {
                         if (lines[j] != null)
                         {
-                            if (lines[j] != "")
+                            if (lines[j] != "" && lines[j].Split('|').Length > 8)
                             {
-                                // The key joins fields 3 through 8 with '~', so each line needs at
-                                // least nine fields; a shorter line throws, and that ends the
-                                // whole read.
+                                // The key joins fields 3 through 8 with '~', so a line with fewer
+                                // than nine fields is skipped.
                                 string Acc_key = lines[j].ToString().Split('|')[3].Trim() + "~" + lines[j].ToString().Split('|')[4].Trim() + "~" + lines[j].ToString().Split('|')[5].Trim() + "~" + lines[j].ToString().Split('|')[6].Trim() + "~" + lines[j].ToString().Split('|')[7].Trim() + "~" + lines[j].ToString().Split('|')[8].Trim();
                                 // A key built this way always contains five '~' characters, so it
                                 // can never equal "undefined", and this check never skips a line.
                                 if (Acc_key != "undefined")
                                 {
                                     string acchash = CWGUIDMD5(Acc_key);
-                                    // Duplicate keys keep the first hash. A read error is only
-                                    // logged, and the keys collected before it are still returned.
+                                    // Duplicate keys keep the first hash.
                                     if (!myAccDictionary.ContainsKey(Acc_key))
                                     {
                                         myAccDictionary.Add(Acc_key, acchash);
@@ -827,15 +828,16 @@ namespace BusinessLayer
 
         public static string mSCOAGetSegmentsPAUD(string sAccNumber, string sCWPath)
         {
+            SyvoFen.CWClient oClient = null;
             try
             {
                     double BalanceCY = 0;
                     double BalancePY = 0;
                     // The working paper is opened on every call, once per account, and is closed
-                    // only on success. After an exception, oClient is never closed.
-                    SyvoFen.CWClient oClient = CreateoClient(sCWPath, "sup");
-                    // If the account is missing, reading ExDescription throws, and the catch
-                    // returns "0??"-style text with only two fields instead of three.
+                    // on success and after an exception.
+                    oClient = CreateoClient(sCWPath, "sup");
+                    // If the account is missing, reading ExDescription throws; the error is logged
+                    // and rethrown.
                     SyvoFen.CWAccount oAccount = oClient.get_Accounts(SyvoFen.CWGetAccountsType.gatAccount).Get(sAccNumber);
                     string exdesc = oAccount.ExDescription;
                     SyvoFen.CWBucketType bucketType = SyvoFen.CWBucketType.btMonthly;
@@ -854,18 +856,21 @@ namespace BusinessLayer
             }
             catch (Exception e)
             {
-                var BalanceCY = 0.00;
-                string sSegments = "";
+                if (oClient != null)
+                {
+                    oClient.Close();
+                }
                 WriteToLogFile(e.ToString());
-                return (BalanceCY + "?" + sSegments);
+                throw;
             }
         }
 
         public static string mSCOAGetSegmentsFromFile(string sAccNumber, string sCWPath)
         {
+            SyvoFen.CWClient oClient = null;
             try
             {
-                SyvoFen.CWClient oClient = CreateoClient(sCWPath, "sup");
+                oClient = CreateoClient(sCWPath, "sup");
                 SyvoFen.CWAccount oAccount = oClient.get_Accounts(SyvoFen.CWGetAccountsType.gatAccount).Get(sAccNumber);
                 // The method returns the account's extended description, or "" on any error,
                 // including an account that is not found.
@@ -876,6 +881,10 @@ namespace BusinessLayer
             }
             catch (Exception e)
             {
+                if (oClient != null)
+                {
+                    oClient.Close();
+                }
                 string sSegments = "";
                 WriteToLogFile(e.ToString());
                 return sSegments;
@@ -885,7 +894,7 @@ namespace BusinessLayer
         /// <summary>
         /// This sets the forecast balance to 0 for all twelve monthly periods of the first prior
         /// year, and for period 12 only of the second and third prior years. If the account is
-        /// missing, the first call throws and the client is left open.
+        /// missing, the first call throws after the client is closed.
         /// </summary>
         public static void mSCOASetORGBAddionalAccounnts(string sAccNumber, string sCWPath)
         {
@@ -909,23 +918,28 @@ namespace BusinessLayer
 
 
             SyvoFen.CWClient oClient = CreateoClient(sCWPath, "sup");
-            SyvoFen.CWAccount oAccount = oClient.get_Accounts(SyvoFen.CWGetAccountsType.gatAccount).Get(sAccNumber);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod1, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod2, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod3, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod4, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod5, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod6, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod7, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod8, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod9, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod10, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod11, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod12, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nSecondPriorYear, bucketType, nPeriod12, false, false, false, false, roundType, 0);
-            oAccount.Balances.set_ForecastBalance(nThirdPriorYear, bucketType, nPeriod12, false, false, false, false, roundType, 0);
-
-            oClient.Close();
+            try
+            {
+                SyvoFen.CWAccount oAccount = oClient.get_Accounts(SyvoFen.CWGetAccountsType.gatAccount).Get(sAccNumber);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod1, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod2, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod3, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod4, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod5, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod6, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod7, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod8, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod9, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod10, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod11, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nFirstPriorYear, bucketType, nPeriod12, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nSecondPriorYear, bucketType, nPeriod12, false, false, false, false, roundType, 0);
+                oAccount.Balances.set_ForecastBalance(nThirdPriorYear, bucketType, nPeriod12, false, false, false, false, roundType, 0);
+            }
+            finally
+            {
+                oClient.Close();
+            }
         }
     }
 }

@@ -10,7 +10,7 @@ namespace BusinessLayer {
         /// <summary>
         /// Zeroes forecast balances for every account code held as a value in oFileAccounts; the
         /// keys are not used. Opens the client at sCWPath with "sup" credentials and closes it
-        /// after all accounts are processed.
+        /// after all accounts are processed, or when a write throws.
         /// </summary>
         public static void mSCOASetORGBAddionalAccounntsfromObj(string sCWPath, Dictionary<string, string> oFileAccounts) {
             CWYearType cWYearType1 = CWYearType.ytPrior1;
@@ -44,29 +44,31 @@ namespace BusinessLayer {
             var oClient = CreateoClient(sCWPath, "sup");
             CWAccounts cWAccounts1 = oClient.Accounts[CWGetAccountsType.gatAccount];
             // Iterates over a snapshot array of the dictionary. A code missing from the client
-            // file may leave Get returning nothing, so the writes below would throw and skip
-            // Close.
-            foreach (var oKeyValuePair in oFileAccounts.ToArray()) {
-                string str1 = oKeyValuePair.Value;
-                CWAccount cWAccount = cWAccounts1.Get(str1);
-                // Prior1 is cleared for all twelve monthly periods, while Prior2 and Prior3 only
-                // have period 12 cleared, so only their year-end forecast is reset.
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType1, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType2, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType3, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType4, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType5, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType6, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType7, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType8, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType9, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType10, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType11, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType12, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType2, CWBucketType.btMonthly, cWPeriodType12, false, false, false, false, CWRoundType.rtDefault] = 0.0;
-                cWAccount.Balances.ForecastBalance[cWYearType3, CWBucketType.btMonthly, cWPeriodType12, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+            // file may leave Get returning nothing, so the writes below would throw.
+            try {
+                foreach (var oKeyValuePair in oFileAccounts.ToArray()) {
+                    string str1 = oKeyValuePair.Value;
+                    CWAccount cWAccount = cWAccounts1.Get(str1);
+                    // Prior1 is cleared for all twelve monthly periods, while Prior2 and Prior3 only
+                    // have period 12 cleared, so only their year-end forecast is reset.
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType1, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType2, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType3, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType4, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType5, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType6, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType7, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType8, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType9, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType10, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType11, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType1, CWBucketType.btMonthly, cWPeriodType12, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType2, CWBucketType.btMonthly, cWPeriodType12, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                    cWAccount.Balances.ForecastBalance[cWYearType3, CWBucketType.btMonthly, cWPeriodType12, false, false, false, false, CWRoundType.rtDefault] = 0.0;
+                }
+            } finally {
+                oClient.Close();
             }
-            oClient.Close();
             cWAccounts1 = null;
         }
 
@@ -76,10 +78,11 @@ namespace BusinessLayer {
         /// "1500?-200?Rates".
         /// </summary>
         public static string MSCOAGetSegmentsRAUD(string sAccNumber, string sCWPath) {
+            CWClient oClient = null;
             try {
                 double num1 = 0.0;
                 double num2 = 0.0;
-                var oClient = CreateoClient(sCWPath, "sup");
+                oClient = CreateoClient(sCWPath, "sup");
                 CWAccount cWAccount1 = oClient.Accounts[CWGetAccountsType.gatAccount].Get(sAccNumber);
                 string exDescription1 = cWAccount1.ExDescription;
                 // The yearly bucket with the first flag true is read first, and the period-12
@@ -90,10 +93,11 @@ namespace BusinessLayer {
                 oClient.Close();
                 return num1.ToString() + "?" + num2.ToString() + "?" + exDescription1;
             } catch (Exception ex) {
-                double num = 0.0;
-                string str = "";
+                if (oClient != null) {
+                    oClient.Close();
+                }
                 WriteToLogFile(ex.ToString());
-                return num.ToString() + "?" + str;
+                throw;
             }
         }
     }

@@ -21,9 +21,10 @@ namespace BusinessLayer
     {
         public static string SyvoFenImport(string fileSavePath, string CWFilePath,string sCurrentPeriod= "",bool bIntegrateCurrentPeriodOnly=false,string sTypeOfCall="",BackgroundWorker worker=null)
         {
+            NotifyIcon trayIcon = null;
             try
             {
-                NotifyIcon trayIcon = DisplayNotifications("SyvoFen Synchronization Started", "Synchronizing data between Databases");
+                trayIcon = DisplayNotifications("SyvoFen Synchronization Started", "Synchronizing data between Databases");
 
                 DateTime t1 = new DateTime();
                 WriteToLogFile(fileSavePath +"|"+ CWFilePath);
@@ -117,8 +118,9 @@ Accounts=null;";
                 SetCVDBValue(theClient, "", "", "IMPORTSTATUS", "Step 4 of 13", CWFilePath);
                 System.Threading.Thread.Sleep(5000);
                 MonthlyMovementsDict = ReadFromSubLedgerCY(sSubLedgerToBeImportedLocation, sImportLocation, sCurrentYearShort);
-                if (MonthlyMovementsDict.Count() != 0 || MonthlyMovementsDict != null)
+                if (MonthlyMovementsDict != null && MonthlyMovementsDict.Count() != 0)
                 {
+                    bThereAreSubLedg = true;
                     t1.CompareTo(new DateTime());
                     SetCVDBValue(theClient, "", "", "SubledgerImports", "1", CWFilePath);
                     SetCVDBValue(theClient, "", "", "SubledgerImports", "1", CWFilePath);
@@ -225,6 +227,7 @@ Accounts=null;";
                     {
 
                         WriteToLogFile(ex.ToString());
+                        throw;
                     }
                 }
 
@@ -335,8 +338,13 @@ Accounts=null;";
                 SetCVDBValue(null, "", "", "IMPORTSTATUS", "Step 13 of 13", CWFilePath);
                 return "true";
             }
-            catch
+            catch (Exception ex)
             {
+                WriteToLogFile(ex.ToString());
+                if (trayIcon != null)
+                {
+                    dispose(trayIcon);
+                }
                 return "false";
             }
         }//end of SyvoFenImport
@@ -431,8 +439,8 @@ Accounts=null;";
                             int iCurrentDataStringsCount = 0;
                             for (int i = 0; i < aNames.Count; i++)
                             {
-                                string sTextFileFormat = aNames[0].ToString().Split('?')[3].Trim();
-                                string sTextFileTbYear = aNames[0].ToString().Split('?')[2].Trim();
+                                string sTextFileFormat = aNames[i].ToString().Split('?')[3].Trim();
+                                string sTextFileTbYear = aNames[i].ToString().Split('?')[2].Trim();
                                 if (sTextFileFormat == CurrentTextFileFormat && sTextFileTbYear == TextFileTbYear)
                                 {
                                     bExists = true;
@@ -442,7 +450,7 @@ Accounts=null;";
                                     }
                                 }
 
-                                if (bExists == false && TextFileNameWOExtension != "BigImportFileCY" && CurrentTextFileFormat != "false")
+                                if (bExists == false && i == aNames.Count - 1 && TextFileNameWOExtension != "BigImportFileCY" && CurrentTextFileFormat != "false")
                                 {
                                     aNames.Add(TextFileNameWOExtension + "?" + TextFileExtension + "?" + TextFileTbYear + "?" + CurrentTextFileFormat);
                                     saNamesFound.Append(TextFileNameWOExtension + "?" + TextFileExtension + "?" + TextFileTbYear + "?" + CurrentTextFileFormat);
@@ -723,6 +731,10 @@ Accounts=null;";
                         sLine = sLine.ToString().Replace('}', ' ');
                         sLine = sLine.Trim();
                         string[] sParts = sLine.ToString().Split(':');
+                        if (sParts.Length < 2)
+                        {
+                            continue;
+                        }
                         string sFirstItem = sParts[0];
                         sFirstItem = sFirstItem.Replace('"', ' ').Trim();
                         string sSecondItem = sParts[1];
@@ -764,7 +776,7 @@ Accounts=null;";
                                 string sCommentSymbol = sFirstItem.Length >= 2 ? sFirstItem.Substring(0, 2) : sFirstItem;
                                 if (sCommentSymbol == "//")
                                 {
-                                    TextLine = TextLine.Where(val => val != sCommentSymbol).ToArray();
+                                    TextLine = TextLine.Where(val => !val.TrimStart().StartsWith("//")).ToArray();
                                 }
                             }
                         }
@@ -788,7 +800,7 @@ Accounts=null;";
                 try
                 {
                     TextLine = File.ReadAllText(sFileName).Split('\n');
-                    using (StreamWriter o = new StreamWriter(sFileName2, true, Encoding.Default, 65536))
+                    using (StreamWriter o = new StreamWriter(sFileName2, false, Encoding.Default, 65536))
                     {
                         if (TextLine != null)
                         {

@@ -98,7 +98,7 @@ namespace BusinessLayer
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("Content-Type", "application/json");
-                var body = "{\r\n  \"Username\": \"" + oUserDetails.UserName + "\",\r\n  \"Password\": \"" + oUserDetails.Password + "\"\r\n}";
+                var body = new JObject { ["Username"] = oUserDetails.UserName, ["Password"] = oUserDetails.Password }.ToString();
                 request.AddParameter("application/json", body, ParameterType.RequestBody);
                 IRestResponse response = client.Execute(request);
                 bool bIsSuccessful = response.IsSuccessful;
@@ -146,18 +146,18 @@ namespace BusinessLayer
                 }
                 else
                 {
-                    return JObject.Parse("");
+                    return new JObject { ["ErrorCode"] = ((int)response.StatusCode).ToString(), ["ErrorMessage"] = "The configuration request failed: " + response.StatusDescription + response.ErrorMessage };
                 }
             }
             catch (Exception ex)
             {
-                return JObject.Parse("");
+                return new JObject { ["ErrorCode"] = "-1", ["ErrorMessage"] = "The configuration request failed: " + ex.Message };
             }
         }
 
         public static void Start_Vesta_Import(string[] parameters)
         {
-
+            string sCWPath = null;
             try
             {
                 SyvoFenImportClass.WriteToLogFile("StartOfApp");
@@ -170,7 +170,6 @@ namespace BusinessLayer
                 string sDBUserID;
                 string sDBPassword;
 
-                string sCWPath;
                 string sYear;
                 try
                 {
@@ -250,7 +249,7 @@ namespace BusinessLayer
                 //import filepath
                 string strNewFilePath = sCWPath;
 
-                strNewFilePath = strNewFilePath.Split('.')[0];
+                strNewFilePath = Path.ChangeExtension(strNewFilePath, null);
 
 
                 string strLogFilePath = strNewFilePath + "importcenter.txt";
@@ -261,7 +260,6 @@ namespace BusinessLayer
                 ProcessStartInfo processInfo = new ProcessStartInfo(sCWPath);
                 processInfo.WindowStyle = ProcessWindowStyle.Maximized;
                 Process.Start(processInfo);
-                Process.Start(sCWPath);
                
                 string strPath = strNewFilePath;
                 if (Directory.Exists(strPath))
@@ -524,6 +522,9 @@ namespace BusinessLayer
                     sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
                     sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
                     oCloseApp.UpdateUI();
+                    // The import does not run on data files that the error left incomplete.
+                    SyvoFenImportClass.RemoveCVDBValue(sCWPath);
+                    return;
                 }
 
                 //Import values into files.
@@ -596,18 +597,22 @@ namespace BusinessLayer
                 SyvoFenImportClass.dispose(oNotifyIcon);
 
 
-                string sCWPath = parameters[1].Replace(":", ",");
-                string cwConnectString = parameters[2].Trim();
-                string[] cwViews = RemoveBracesFromArrayParameter(parameters[3].Replace('|', ',')).Trim().Split(',');
-                string[] cwDocuments = RemoveBracesFromArrayParameter(parameters[4].Replace('|', ',')).Trim().Split(',');
-                string FinYear = parameters[5];
-
-                //Reset the Syvofen layout
-                CWApplication oCloseApp = new CWApplication();
-                CWClient sCWClientClose = oCloseApp.Clients.Open(cwConnectString);
-                sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
-                sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
-                oCloseApp.UpdateUI();
+                //Reset the Syvofen layout of the client named in the configuration, once it was read
+                if (sCWPath != null)
+                {
+                    try
+                    {
+                        CWApplication oCloseApp = new CWApplication();
+                        CWClient sCWClientClose = oCloseApp.Clients.Open(sCWPath);
+                        sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
+                        sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
+                        oCloseApp.UpdateUI();
+                    }
+                    catch (Exception exReset)
+                    {
+                        SyvoFenImportClass.WriteToLogFile(exReset.ToString());
+                    }
+                }
 
 
 

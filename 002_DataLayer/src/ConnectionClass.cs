@@ -39,10 +39,9 @@ namespace DataLayer
         {
             OracleCommand OraCommand = OraConnection.CreateCommand();
             OraCommand.CommandText = Query_;
-            OraCommand.ExecuteReader().Read();
             OracleDataAdapter OraDataAdapter = new OracleDataAdapter(Query_, OraConnection);
             DataSet DS = new DataSet();
-            // Fill runs Query_ again and adds one table to DS for each result set.
+            // Fill runs Query_ and adds one table to DS for each result set.
             OraDataAdapter.Fill(DS);
             return DS;
         }

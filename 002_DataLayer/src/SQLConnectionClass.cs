@@ -6,6 +6,8 @@ namespace DataLayer
     public class SQLConnectionClass
     {
         SqlConnection SQLConnect;
+        // The seconds each command of this instance may run; OpenConnectionSetTimeOut raises it.
+        int iCommandTimeout = 30;
         /// <summary>
         /// Each call replaces SQLConnect, which ExecuteQueries and CloseConnection use, so a
         /// connection must be opened before either of them is called.
@@ -20,10 +22,7 @@ namespace DataLayer
         {
             SQLConnect = new SqlConnection(ConnectionString);
             SQLConnect.Open();
-            SqlCommand command = new SqlCommand("", SQLConnect);
-            command.CommandTimeout = 120; // seconds
-            command.CommandType = CommandType.StoredProcedure;
-            command.CommandText = "SP_CWP_TRIALBALANCE_BALANCESHEET";
+            iCommandTimeout = 120; // seconds
             return SQLConnect;
 
         }
@@ -40,6 +39,7 @@ namespace DataLayer
         public void ExecuteQueries(string Query_)
         {
             SqlCommand SqlCommand = new SqlCommand(Query_, SQLConnect);
+            SqlCommand.CommandTimeout = iCommandTimeout;
             SqlCommand.ExecuteNonQuery();
         }
 
@@ -49,7 +49,7 @@ namespace DataLayer
         /// </summary>
         public DataSet SQLDataReader(string Query_, SqlConnection SQLConnect)
         {
-            SqlDataAdapter SqlDataAdapter = new SqlDataAdapter(new SqlCommand(Query_, SQLConnect));
+            SqlDataAdapter SqlDataAdapter = new SqlDataAdapter(new SqlCommand(Query_, SQLConnect) { CommandTimeout = iCommandTimeout });
             DataSet DS = new DataSet();
             SqlDataAdapter.Fill(DS);
             return DS;
@@ -64,6 +64,7 @@ namespace DataLayer
 
             SqlCommand command = new SqlCommand(StoredProc, SQLConnect);
             command.CommandType = CommandType.StoredProcedure;
+            command.CommandTimeout = iCommandTimeout;
 
             // create data adapter
             SqlDataAdapter da = new SqlDataAdapter();

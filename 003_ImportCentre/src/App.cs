@@ -13,6 +13,11 @@ namespace ImportCentre
 	{
 		private void Application_StartUp(object sender, StartupEventArgs e)
 		{
+			if (e.Args.Length == 0)
+			{
+				Current.Shutdown();
+				return;
+			}
 			e.Args[0] = Uri.UnescapeDataString(e.Args[0]);
 			if (e.Args[0].Contains("importcentre:"))
 			{
@@ -52,7 +57,7 @@ namespace ImportCentre
 					string sVTB = s[2];
 					string sPath = s[1];
 					SyvoFenImportClass.SyvoFenImport(sVTB, sPath, "", false, "mSCOA");
-					File.Create(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\AutoTest.txt");
+					File.Create(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\AutoTest.txt").Close();
 					break;
 
 				case "PHOENIX":
@@ -86,11 +91,14 @@ namespace ImportCentre
 					}
 
 					SyvoFenImportClass.RemoveCVDBValue(source);
-					System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(source)
+					// Only a client file is opened, so a link cannot start another program or file.
+					if (Path.GetExtension(source).Equals(".ac", StringComparison.OrdinalIgnoreCase))
 					{
-						WindowStyle = System.Diagnostics.ProcessWindowStyle.Maximized
-					});
-					System.Diagnostics.Process.Start(source);
+						System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(source)
+						{
+							WindowStyle = System.Diagnostics.ProcessWindowStyle.Maximized
+						});
+					}
 					SyvoFenImportClass.SetCVDBValue(SyvoFenImportClass.CreateoClient(source, "sup"), "", "", "MSPINNER", "1", source);
 					Type cwTypegeneric = Type.GetTypeFromCLSID(new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E"));
 					SyvoFen.CWApplication oAppgeneric = (SyvoFen.CWApplication)Activator.CreateInstance(cwTypegeneric);

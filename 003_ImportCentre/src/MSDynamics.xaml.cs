@@ -41,15 +41,15 @@ namespace ImportCentre
             }
 
             // The saved file holds user, password, server and database joined by colons, in that
-            // order. A colon inside any of these values would shift the later fields.
+            // order. A colon inside the password stays in it.
             if (File.Exists(sEncryptedFile))
             {
                 // Decrypt the file and update fields
                 string[] details = BusinessLayer.MSDynamics.decrypt(sEncryptedFile).Split(':');
                 string sUsername = details[0];
-                string sPassword = details[1];
-                string svName = details[2];
-                string dbName = details[3];
+                string sPassword = string.Join(":", details, 1, details.Length - 3);
+                string svName = details[details.Length - 2];
+                string dbName = details[details.Length - 1];
 
                 // bUseManualLogins is passed through unchanged. The connection state is checked by
                 // its string name, so only a connection that is actually open counts as a pass.
@@ -87,6 +87,7 @@ namespace ImportCentre
                     passwordBox.Password = sPassword;
                     comboBox_ServerName.Text = svName;
                     getDatabaseNames(testCon);
+                    testCon.Close();
                     // This only takes effect if the saved database name appears in the list just
                     // loaded from the server. Otherwise nothing is selected and Import stays
                     // disabled.
@@ -271,6 +272,7 @@ namespace ImportCentre
             conn_status.Text = "Connection is successful, Please select database name and Import.";
             comboBox_DatabaseName.IsEnabled = true;
             getDatabaseNames(conn);
+            conn.Close();
             // aParams is updated only after a successful test, so Import always uses the
             // credentials that last connected.
             aParams[4] = textBox_UserName.Text;
@@ -292,12 +294,13 @@ namespace ImportCentre
             // The schema collection "Databases" is read from the open connection. It requires the
             // login to be allowed to list databases.
             var databases = con.GetSchema("Databases");
+            comboBox_DatabaseName.Items.Clear();
             foreach (System.Data.DataRow database in databases.Rows)
             {
                 string dbName = database.Field<string>("database_name");
                 short dbId = database.Field<short>("dbid");
-                // The list can be filled more than once, for example after a re-test, so existing
-                // names are skipped instead of being added twice.
+                // The list is emptied first, so after a re-test it holds only this server's
+                // databases; a name listed twice is added once.
                 if (!comboBox_DatabaseName.Items.Contains(dbName))
                 {
                     comboBox_DatabaseName.Items.Add(dbName);

@@ -120,9 +120,12 @@ namespace ImportCentre
             {
                 listBox.Items.Add(AddedFiles[Files]);
             }
-            //Enable Import Button
-            button1.IsEnabled = true;
-            button1.Cursor = Cursors.Hand;
+            //Enable Import Button when files are listed
+            if (listBox.Items.Count > 0)
+            {
+                button1.IsEnabled = true;
+                button1.Cursor = Cursors.Hand;
+            }
         }
 
         /// <summary>
@@ -170,10 +173,12 @@ namespace ImportCentre
             backgroundWorker.DoWork += BackgroundWorker_DoWork;
             backgroundWorker.WorkerSupportsCancellation = true;
             backgroundWorker.ProgressChanged += BackgroundWorker_ProgressChanged;
+            backgroundWorker.RunWorkerCompleted += BackgroundWorker_RunWorkerCompleted;
             backgroundWorker.WorkerReportsProgress = true;
-            // A new worker is created on every click, so IsBusy is false here.
+            // A new worker is created on every click, so IsBusy is false here. The worker gets
+            // the listed paths, because the list box belongs to this thread.
             if (backgroundWorker.IsBusy != true)
-                backgroundWorker.RunWorkerAsync();
+                backgroundWorker.RunWorkerAsync(listBox.Items.Cast<object>().Select(o => o.ToString()).ToList());
         }
         /// <summary>
         /// Gets triggered when you click the ChooseFile button
@@ -229,9 +234,10 @@ namespace ImportCentre
 
 
             // Every listed path is copied into the working folder before the import reads it.
-            for (int Files = 0; Files < listBox.Items.Count; Files++)
+            List<string> aFiles = (List<string>)e.Argument;
+            for (int Files = 0; Files < aFiles.Count; Files++)
             {
-                Class1.CopyFilesToDir(listBox.Items[Files].ToString());
+                Class1.CopyFilesToDir(aFiles[Files]);
             }
             //Remove Insufficient File Check File From Working Directory
             try
@@ -260,17 +266,29 @@ namespace ImportCentre
             progressBar.Value = e.ProgressPercentage;
         }
 
+        /// <summary>
+        /// An exception that ended DoWork is logged and shown as a failed import.
+        /// </summary>
+        void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                SyvoFenImportClass.WriteToLogFile(e.Error.ToString());
+                ImportDone("false", backgroundWorker);
+            }
+        }
+
         private void ImportDone(string status, System.ComponentModel.BackgroundWorker worker)
         {
-            // This method is only called from DoWork, where IsBusy is still true, so 100 is always
-            // reported here.
+            // Called from DoWork, where IsBusy is still true, 100 is reported here. Called after
+            // DoWork failed, the worker is no longer busy.
             if (backgroundWorker.IsBusy == true)
             {
                 worker.ReportProgress(100);
                 backgroundWorker.CancelAsync();
             }
-            // ImportDone runs on the worker thread, so every control change is marshalled here.
-            // Invoke blocks the worker until the UI update finishes.
+            // ImportDone mostly runs on the worker thread, so every control change is marshalled
+            // here. Invoke blocks the worker until the UI update finishes.
             Dispatcher.Invoke(() =>
             {
                 if (status == "Complete")

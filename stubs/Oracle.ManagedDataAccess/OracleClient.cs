@@ -2,7 +2,6 @@
 // OracleConnection, OracleCommand and OracleDataAdapter hand every call on to PostgreSQL through
 // Npgsql, so the connection string is a PostgreSQL one. Only the members DataLayer calls are here.
 using System.Data;
-using System.Data.Common;
 using Npgsql;
 
 namespace Oracle.ManagedDataAccess.Client
@@ -50,20 +49,6 @@ namespace Oracle.ManagedDataAccess.Client
             {
                 return oCmd.ExecuteNonQuery();
             }
-        }
-
-        /// <summary>
-        /// The rows are read at once into memory, so the reader does not hold the connection and
-        /// the caller may run further commands on it while the reader stays open.
-        /// </summary>
-        public DbDataReader ExecuteReader()
-        {
-            DataTable oTable = new DataTable();
-            using (NpgsqlDataAdapter oAdapter = new NpgsqlDataAdapter(CommandText, oConnection.Inner))
-            {
-                oAdapter.Fill(oTable);
-            }
-            return oTable.CreateDataReader();
         }
     }
 

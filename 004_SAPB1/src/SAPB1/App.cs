@@ -7,8 +7,9 @@ namespace SAPB1
     {
         private void Application_Startup(object sender, StartupEventArgs e)
         {
-            MainWindow f = new MainWindow(e.Args[0]);
-            if (e.Args.Length == 1)
+            // Started on its own, the window opens with an empty client path.
+            MainWindow f = new MainWindow(e.Args.Length > 0 ? e.Args[0] : "");
+            if (e.Args.Length <= 1)
             {
                 f.Show();
             }

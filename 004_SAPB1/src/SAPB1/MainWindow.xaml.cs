@@ -40,9 +40,8 @@ namespace SAPB1
             string Pass = Password_Input.Text;
 
             string path = CW_Path_Input.Text;
-            // Everything from the first dot on is dropped, so a dot in a folder name cuts the path
-            // there; "C:\Audit\Client.ac" gives "C:\Audit\ClientTempImport.txt".
-            path = path.Split('.')[0];
+            // The extension is dropped; "C:\Audit\Client.ac" gives "C:\Audit\ClientTempImport.txt".
+            path = Path.ChangeExtension(path, null);
             path = path + "TempImport.txt";
 
             //SQL server connection parameters
@@ -103,6 +102,7 @@ namespace SAPB1
 
                 DataSet ds = new DataSet();
                 cmd.Fill(ds);
+                sqlConnection1.Close();
 
                 // Rows are appended one at a time, so an earlier file must be removed first or the
                 // import would contain the previous run as well.
@@ -155,14 +155,23 @@ namespace SAPB1
             connectionBuilder.Password = Pass;
             SqlConnection sqlConnection1 = new SqlConnection(connectionBuilder.ConnectionString);
 
-            sqlConnection1.Open();
+            try
+            {
+                sqlConnection1.Open();
+            }
+            catch (SqlException se)
+            {
+                listBox.Items.Add(se.Message);
+                return;
+            }
 
             SqlDataAdapter cmd = new SqlDataAdapter("Select * From SyvofenB1ReqInfo", sqlConnection1);
 
             DataSet ds = new DataSet();
             cmd.Fill(ds);
+            sqlConnection1.Close();
             string path = CW_Path_Input.Text;
-            path = path.Split('.')[0];
+            path = Path.ChangeExtension(path, null);
             path = path + "TempImport.txt";
 
 
@@ -171,8 +180,8 @@ namespace SAPB1
                 File.Delete(path);
             }
 
-            // The list is not cleared in this handler, so index a only matches the new entries
-            // when the list starts empty.
+            // The list is cleared first, so index a tracks the entry just added.
+            listBox.Items.Clear();
             int a = 0;
             for (int i = 0; i < ds.Tables.Count; i++)
             {
@@ -205,7 +214,7 @@ namespace SAPB1
             string path = CWFile;
             // Must derive the same file name as the query handlers, or the import reads a
             // different file than the one written.
-            path = path.Split('.')[0];
+            path = Path.ChangeExtension(path, null);
             path = path + "TempImport.txt";
 
             try
@@ -222,7 +231,7 @@ namespace SAPB1
                 string ASCIILayout = oCW["ProgramPath"] + @"Scripts\SA IFRS\Remote Scripts\SAp.vtb";
 
                 // Opening the engagement and choosing the ASCII package in one step; a null result
-                // skips the import but still reports completion below.
+                // skips the import and is reported below.
                 SyvoFen.CWImport oImport = oCW.Clients.Open(PickCW, "sup", "<password>")[SyvoFen.CWImportPackage.ipASCII];
                 if (oImport != null)
                 {
@@ -233,7 +242,7 @@ namespace SAPB1
                 }
                 oCW.UpdateUI();
                 listBox.Items.Clear();
-                listBox.Items.Add("Import has completed.");
+                listBox.Items.Add(oImport != null ? "Import has completed." : "The ASCII import is not available; nothing was imported.");
                 
             }
             catch (Exception ex)
