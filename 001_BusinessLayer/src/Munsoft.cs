@@ -54,9 +54,13 @@ namespace BusinessLayer
                 //Open Syvofen
                 SyvoFenImportClass.WriteToLogFile("Variable:" + cwConnectString + "," + string.Join(",", cwViews) + "," +
                     string.Join(",", cwDocuments) + "," + FinYear + "," + strNewFilePath);
-                ProcessStartInfo processInfo = new ProcessStartInfo(cwConnectString);
-                processInfo.WindowStyle = ProcessWindowStyle.Maximized;
-                Process.Start(processInfo);
+                // Only a client file is opened, so a link cannot start another program or file.
+                if (Path.GetExtension(cwConnectString).Equals(".ac", StringComparison.OrdinalIgnoreCase))
+                {
+                    ProcessStartInfo processInfo = new ProcessStartInfo(cwConnectString);
+                    processInfo.WindowStyle = ProcessWindowStyle.Maximized;
+                    Process.Start(processInfo);
+                }
 
                 string strPath = strNewFilePath;
 
