@@ -37,8 +37,6 @@ namespace DataLayer
 
         public DataSet OraDataReader(string Query_, OracleConnection OraConnection)
         {
-            OracleCommand OraCommand = OraConnection.CreateCommand();
-            OraCommand.CommandText = Query_;
             OracleDataAdapter OraDataAdapter = new OracleDataAdapter(Query_, OraConnection);
             DataSet DS = new DataSet();
             // Fill runs Query_ and adds one table to DS for each result set.

@@ -24,11 +24,6 @@ namespace Oracle.ManagedDataAccess.Client
         {
             Inner.Close();
         }
-
-        public OracleCommand CreateCommand()
-        {
-            return new OracleCommand("", this);
-        }
     }
 
     public class OracleCommand
