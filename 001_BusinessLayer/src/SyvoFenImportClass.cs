@@ -513,22 +513,22 @@ Accounts=null;";
                         if (sTextFileExtension == "Text Document" || sTextFileExtension == "Text Source File" || sTextFileExtension == ".txt" || sTextFileExtension == ".TXT")
                         {
                             string sTextFileFormat = aNewDataStrings[i].ToString().Split('?')[3].Trim();
-                            bool bContainsEdc = sTextFileFormat.Contains("PM");
-                            bool bContainsMty = sTextFileFormat.Contains("TM");
-                            bool bContainsOt = sTextFileFormat.Contains("AM");
+                            bool bContainsPM = sTextFileFormat.Contains("PM");
+                            bool bContainsTM = sTextFileFormat.Contains("TM");
+                            bool bContainsAM = sTextFileFormat.Contains("AM");
                             int iTextFileTbYear = int.Parse(aNewDataStrings[i].ToString().Split('?')[2].Trim());
                             int iFileYearEndDate = int.Parse(sFileYearEndDate);
                             if (iTextFileTbYear == iFileYearEndDate + 1 || iTextFileTbYear == iFileYearEndDate)
                             {
-                                if (bContainsEdc)
+                                if (bContainsPM)
                                 {
                                     sTextFileFormat = "ORGB";
                                 }
-                                if (bContainsMty)
+                                if (bContainsTM)
                                 {
                                     sTextFileFormat = "TABB";
                                 }
-                                if (bContainsOt)
+                                if (bContainsAM)
                                 {
                                     sTextFileFormat = "ADJB";
                                 }
@@ -902,16 +902,13 @@ Accounts=null;";
                 if (sFormat == "RAUD")
                 {
                     var account = oClient.Accounts.Get(sAccNumber);
-                    CWBucketType CWBucketType = CWBucketType.btMonthly;
-                    CWPeriodType CWPeriodType = CWPeriodType.ptPeriod12;
-                    CWYearType CWYearType = CWYearType.ytPrior1;
                     if (dCurMonPY == 0)
                     {
-                        dCurMonPY = account.Balances[CWYearType, CWBucketType, CWPeriodType, true, true, true, true];
+                        dCurMonPY = account.Balances[CWYearType.ytPrior1, CWBucketType.btMonthly, CWPeriodType.ptPeriod12, true, true, true, true];
                     }
                     if (dCurMonCY == 0)
                     {
-                        dCurMonCY = account.Balances[CWYearType, CWBucketType, CWPeriodType, false, true, true, true];
+                        dCurMonCY = account.Balances[CWYearType.ytPrior1, CWBucketType.btMonthly, CWPeriodType.ptPeriod12, false, true, true, true];
                     }
 
                 }
@@ -921,16 +918,13 @@ Accounts=null;";
 
 
                     var account = oClient.Accounts.Get(sAccNumber);
-                    CWBucketType CWBucketType = CWBucketType.btMonthly;
-                    CWPeriodType CWPeriodType = CWPeriodType.ptPeriod12;
-                    CWYearType CWYearType = CWYearType.ytCurrent;
                     if (dCurMonPY == 0)
                     {
                         dCurMonPY = account.Balances[CWYearType.ytCurrent, CWBucketType.btDefault, CWPeriodType.ptDefault, true, false, false, false];
                     }
                     if (dCurMonCY == 0)
                     {
-                        dCurMonCY = account.Balances[CWYearType, CWBucketType, CWPeriodType, false, true, true, true];
+                        dCurMonCY = account.Balances[CWYearType.ytCurrent, CWBucketType.btMonthly, CWPeriodType.ptPeriod12, false, true, true, true];
                     }
                 }
                 return dCurMonPY.ToString() + "?" + dCurMonCY.ToString();
