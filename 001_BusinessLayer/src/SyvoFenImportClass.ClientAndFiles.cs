@@ -298,38 +298,36 @@ namespace BusinessLayer
 
                     foreach (var file in files)
                     {
-                        var fileName = Path.GetFileName(file);
-                        string sToPath2 = sFromPath + fileName;
-                        string sFileName = fileName;
-                        string sToMove2Path = sToPath;
+                        string sFileName = Path.GetFileName(file);
+                        string sFromFile = sFromPath + sFileName;
 
 
                         // A file whose name already exists at the destination is skipped and left
                         // in the source folder. This makes the inner File.Exists checks always
                         // false when reached.
-                        if (!File.Exists(sToMove2Path + sFileName))
+                        if (!File.Exists(sToPath + sFileName))
                         {
-                            if (Directory.Exists(sToMove2Path))
+                            if (Directory.Exists(sToPath))
                             {
-                                if (File.Exists(sToMove2Path + sFileName))
+                                if (File.Exists(sToPath + sFileName))
                                 {
-                                    File.Delete(sToMove2Path + sFileName);
+                                    File.Delete(sToPath + sFileName);
                                 }
                                 // Copy followed by delete acts as a move. If the delete fails, a
                                 // copy remains in both places, and the catch below ends the loop
                                 // for any remaining files.
-                                File.Copy(sToPath2, sToMove2Path + sFileName);
-                                File.Delete(sToPath2);
+                                File.Copy(sFromFile, sToPath + sFileName);
+                                File.Delete(sFromFile);
                             }
                             else
                             {
-                                Directory.CreateDirectory(sToMove2Path);
-                                if (File.Exists(sToMove2Path + sFileName))
+                                Directory.CreateDirectory(sToPath);
+                                if (File.Exists(sToPath + sFileName))
                                 {
-                                    File.Delete(sToMove2Path + sFileName);
+                                    File.Delete(sToPath + sFileName);
                                 }
-                                File.Copy(sToPath2, sToMove2Path + sFileName);
-                                File.Delete(sToPath2);
+                                File.Copy(sFromFile, sToPath + sFileName);
+                                File.Delete(sFromFile);
                             }
                         }
 
@@ -356,14 +354,14 @@ namespace BusinessLayer
                 WriteToLogFile("Deleting files last imported folder that have the same name of files we importing");
                 for (int x = 0; x < aNewDataStrings.Count; x++)
                 {
-                    string sMusoftNumber = aNewDataStrings[x].ToString().Split('?')[0].Trim();
-                    string sMsocoaNumber = aNewDataStrings[x].ToString().Split('?')[1].Trim();
+                    string sTextFileNameWOExtension = aNewDataStrings[x].ToString().Split('?')[0].Trim();
+                    string sTextFileExtension = aNewDataStrings[x].ToString().Split('?')[1].Trim();
                     // sToPath gets a backslash added here, unlike the other methods, so it must
                     // not end with one.
-                    if (Directory.Exists(sToPath) && (File.Exists(sToPath + "\\" + sMusoftNumber + sMsocoaNumber)))
+                    if (Directory.Exists(sToPath) && (File.Exists(sToPath + "\\" + sTextFileNameWOExtension + sTextFileExtension)))
                     {
 
-                        File.Delete(sToPath + "\\" + sMusoftNumber + sMsocoaNumber);
+                        File.Delete(sToPath + "\\" + sTextFileNameWOExtension + sTextFileExtension);
                     }
                 }
             }
@@ -444,16 +442,16 @@ namespace BusinessLayer
                     string[] f = Directory.GetFiles(sSubToCopyPath);
 
 
-                    string sSubToCopyPath2 = sSubToCopyPath + "Debtors\\";
-                    string sSubToCopyPath3 = sSubToCopyPath + "Creditors\\";
+                    string sDebtorsPath = sSubToCopyPath + "Debtors\\";
+                    string sCreditorsPath = sSubToCopyPath + "Creditors\\";
 
-                    if (!Directory.Exists(sSubToCopyPath2))
+                    if (!Directory.Exists(sDebtorsPath))
                     {
-                        Directory.CreateDirectory(sSubToCopyPath2);
+                        Directory.CreateDirectory(sDebtorsPath);
                     }
-                    if (!Directory.Exists(sSubToCopyPath3))
+                    if (!Directory.Exists(sCreditorsPath))
                     {
-                        Directory.CreateDirectory(sSubToCopyPath3);
+                        Directory.CreateDirectory(sCreditorsPath);
                     }
 
                     int fDebtors = 0, fCreditors = 0;
@@ -473,8 +471,8 @@ namespace BusinessLayer
                         //Read the first line of text
                         string line = sr.ReadLine();
                         // These three fields are the header marker shared by all three tests
-                        // below. Files with 15 pipes and no marker collect into fallCreditors, and
-                        // files with 12 pipes into fallDebtors.
+                        // below. Files with 15 pipes and no marker collect into fallDebtors, and
+                        // files with 12 pipes into fallCreditors.
                         if ((line.Split('|').Length - 1 == 15) && (line.Split('|')[0] + line.Split('|')[1] + line.Split('|')[2] != "FORMYEAR ENDMUNCDE"))
                         {
                             //Debtors
@@ -482,21 +480,21 @@ namespace BusinessLayer
                             // Only a count strictly above the best so far is added, so each list
                             // grows in rising order and its last item is the highest. For counts
                             // 2, 5, 3: the list holds 2 and 5, and 3 is neither kept nor deleted.
-                            if (fTemp > fCreditors)
+                            if (fTemp > fDebtors)
                             {
 
-                                fCreditors = fTemp;
-                                fallCreditors.Add(alDataSourceNames[i]);
+                                fDebtors = fTemp;
+                                fallDebtors.Add(alDataSourceNames[i]);
                             }
                         }
                         else if ((line.Split('|').Length - 1 == 12) && (line.Split('|')[0] + line.Split('|')[1] + line.Split('|')[2] != "FORMYEAR ENDMUNCDE"))
                         {
                             //Creditors
                             int fTemp = Int32.Parse(sCount);
-                            if (fTemp > fDebtors)
+                            if (fTemp > fCreditors)
                             {
-                                fDebtors = fTemp;
-                                fallDebtors.Add(alDataSourceNames[i]);
+                                fCreditors = fTemp;
+                                fallCreditors.Add(alDataSourceNames[i]);
                             }
                         }
                         else
@@ -507,31 +505,31 @@ namespace BusinessLayer
                     }
                     // Keeps the last, highest entry and deletes the older ones listed before it
                     // from sSubToCopyPath.
-                    if (fallCreditors.Count >= 1)
-                    {
-                        int fMyindex = fallCreditors.Count - 1;
-                        aFilesToCopy.Add(fallCreditors[fMyindex]);
-
-
-                        if (fallCreditors.Count > 1)
-                        {
-                            for (int i = 0; i < fallCreditors.Count - 1; i++)
-                            {
-                                string sFileName = fallCreditors[i].ToString().Split('?')[0].Trim() + ".txt";
-                                File.Delete(sSubToCopyPath + sFileName);
-                            }
-                        }
-
-                    }
                     if (fallDebtors.Count >= 1)
                     {
                         int fMyindex = fallDebtors.Count - 1;
                         aFilesToCopy.Add(fallDebtors[fMyindex]);
+
+
                         if (fallDebtors.Count > 1)
                         {
                             for (int i = 0; i < fallDebtors.Count - 1; i++)
                             {
                                 string sFileName = fallDebtors[i].ToString().Split('?')[0].Trim() + ".txt";
+                                File.Delete(sSubToCopyPath + sFileName);
+                            }
+                        }
+
+                    }
+                    if (fallCreditors.Count >= 1)
+                    {
+                        int fMyindex = fallCreditors.Count - 1;
+                        aFilesToCopy.Add(fallCreditors[fMyindex]);
+                        if (fallCreditors.Count > 1)
+                        {
+                            for (int i = 0; i < fallCreditors.Count - 1; i++)
+                            {
+                                string sFileName = fallCreditors[i].ToString().Split('?')[0].Trim() + ".txt";
                                 File.Delete(sSubToCopyPath + sFileName);
                             }
                         }
@@ -565,13 +563,13 @@ namespace BusinessLayer
 
 
 
-                            if (File.Exists(sSubToCopyPath2 + sFileName))
+                            if (File.Exists(sDebtorsPath + sFileName))
                             {
-                                File.Delete(sSubToCopyPath2 + sFileName);
+                                File.Delete(sDebtorsPath + sFileName);
                                 if (File.Exists(sSubToCopyPath + sFileName))
                                 {
-                                    File.Copy(sSubToCopyPath + sFileName, sSubToCopyPath2 + sFileName);
-                                    WriteToLogFile("copied:" + sSubToCopyPath2 + sFileName);
+                                    File.Copy(sSubToCopyPath + sFileName, sDebtorsPath + sFileName);
+                                    WriteToLogFile("copied:" + sDebtorsPath + sFileName);
                                     sr.Close();
                                     File.Delete(sSubToCopyPath + sFileName);
                                     try
@@ -580,69 +578,69 @@ namespace BusinessLayer
                                         // file with the same version name is deleted first. A
                                         // failure here is logged and leaves the copy under its
                                         // original name.
-                                        File.Delete(sSubToCopyPath2 + "Debtors" + sSubMVersion + ".txt");
-                                        File.Move(sSubToCopyPath2 + sFileName, sSubToCopyPath2 + "Debtors" + sSubMVersion + ".txt");
+                                        File.Delete(sDebtorsPath + "Debtors" + sSubMVersion + ".txt");
+                                        File.Move(sDebtorsPath + sFileName, sDebtorsPath + "Debtors" + sSubMVersion + ".txt");
 
                                     }
                                     catch (Exception exz)
                                     {
                                         WriteToLogFile(exz.ToString());
                                     }
-                                    WriteToLogFile("copied:" + sSubToCopyPath2 + sFileName);
+                                    WriteToLogFile("copied:" + sDebtorsPath + sFileName);
                                 }
                                 else if (File.Exists(sSubLastImportPath + sFileName))
                                 {
-                                    File.Copy(sSubLastImportPath + sFileName, sSubToCopyPath2 + sFileName);
-                                    WriteToLogFile("copied:" + sSubToCopyPath2 + sFileName);
+                                    File.Copy(sSubLastImportPath + sFileName, sDebtorsPath + sFileName);
+                                    WriteToLogFile("copied:" + sDebtorsPath + sFileName);
                                     sr.Close();
                                     File.Delete(sSubLastImportPath + sFileName);
                                     try
                                     {
-                                        File.Delete(sSubToCopyPath2 + "Debtors" + sSubMVersion + ".txt");
-                                        File.Move(sSubToCopyPath2 + sFileName, sSubToCopyPath2 + "Debtors" + sSubMVersion + ".txt");
+                                        File.Delete(sDebtorsPath + "Debtors" + sSubMVersion + ".txt");
+                                        File.Move(sDebtorsPath + sFileName, sDebtorsPath + "Debtors" + sSubMVersion + ".txt");
                                     }
                                     catch (Exception exz)
                                     {
                                         WriteToLogFile(exz.ToString());
                                     }
-                                    WriteToLogFile("copied:" + sSubToCopyPath2 + sFileName);
+                                    WriteToLogFile("copied:" + sDebtorsPath + sFileName);
                                 }
                             }
                             else
                             {
                                 if (File.Exists(sSubToCopyPath + sFileName))
                                 {
-                                    File.Copy(sSubToCopyPath + sFileName, sSubToCopyPath2 + sFileName);
-                                    WriteToLogFile("copied:" + sSubToCopyPath2 + sFileName);
+                                    File.Copy(sSubToCopyPath + sFileName, sDebtorsPath + sFileName);
+                                    WriteToLogFile("copied:" + sDebtorsPath + sFileName);
                                     sr.Close();
                                     File.Delete(sSubToCopyPath + sFileName);
                                     try
                                     {
-                                        File.Delete(sSubToCopyPath2 + "Debtors" + sSubMVersion + ".txt");
-                                        File.Move(sSubToCopyPath2 + sFileName, sSubToCopyPath2 + "Debtors" + sSubMVersion + ".txt");
+                                        File.Delete(sDebtorsPath + "Debtors" + sSubMVersion + ".txt");
+                                        File.Move(sDebtorsPath + sFileName, sDebtorsPath + "Debtors" + sSubMVersion + ".txt");
                                     }
                                     catch (Exception exz)
                                     {
                                         WriteToLogFile(exz.ToString());
                                     }
-                                    WriteToLogFile("copied:" + sSubToCopyPath2 + sFileName);
+                                    WriteToLogFile("copied:" + sDebtorsPath + sFileName);
                                 }
                                 else if (File.Exists(sSubLastImportPath + sFileName))
                                 {
-                                    File.Copy(sSubLastImportPath + sFileName, sSubToCopyPath2 + sFileName);
-                                    WriteToLogFile("copied:" + sSubToCopyPath2 + sFileName);
+                                    File.Copy(sSubLastImportPath + sFileName, sDebtorsPath + sFileName);
+                                    WriteToLogFile("copied:" + sDebtorsPath + sFileName);
                                     sr.Close();
                                     File.Delete(sSubLastImportPath + sFileName);
                                     try
                                     {
-                                        File.Delete(sSubToCopyPath2 + "Debtors" + sSubMVersion + ".txt");
-                                        File.Move(sSubToCopyPath2 + sFileName, sSubToCopyPath2 + "Debtors" + sSubMVersion + ".txt");
+                                        File.Delete(sDebtorsPath + "Debtors" + sSubMVersion + ".txt");
+                                        File.Move(sDebtorsPath + sFileName, sDebtorsPath + "Debtors" + sSubMVersion + ".txt");
                                     }
                                     catch (Exception exz)
                                     {
                                         WriteToLogFile(exz.ToString());
                                     }
-                                    WriteToLogFile("copied:" + sSubToCopyPath2 + sFileName);
+                                    WriteToLogFile("copied:" + sDebtorsPath + sFileName);
                                 }
                             }
 
@@ -652,43 +650,43 @@ namespace BusinessLayer
                         {
                             //Creditors
 
-                            if (File.Exists(sSubToCopyPath3 + sFileName))
+                            if (File.Exists(sCreditorsPath + sFileName))
                             {
-                                File.Delete(sSubToCopyPath3 + sFileName);
+                                File.Delete(sCreditorsPath + sFileName);
                                 if (File.Exists(sSubToCopyPath + sFileName))
                                 {
-                                    File.Copy(sSubToCopyPath + sFileName, sSubToCopyPath3 + sFileName);
-                                    WriteToLogFile("copied:" + sSubToCopyPath3 + sFileName);
+                                    File.Copy(sSubToCopyPath + sFileName, sCreditorsPath + sFileName);
+                                    WriteToLogFile("copied:" + sCreditorsPath + sFileName);
                                     sr.Close();
                                     File.Delete(sSubToCopyPath + sFileName);
                                     try
                                     {
-                                        File.Delete(sSubToCopyPath3 + "Creditors" + sSubMVersion + ".txt");
-                                        File.Move(sSubToCopyPath3 + sFileName, sSubToCopyPath3 + "Creditors" + sSubMVersion + ".txt");
+                                        File.Delete(sCreditorsPath + "Creditors" + sSubMVersion + ".txt");
+                                        File.Move(sCreditorsPath + sFileName, sCreditorsPath + "Creditors" + sSubMVersion + ".txt");
                                     }
                                     catch (Exception exz)
                                     {
                                         WriteToLogFile(exz.ToString());
                                     }
-                                    WriteToLogFile("copied:" + sSubToCopyPath3 + sFileName);
+                                    WriteToLogFile("copied:" + sCreditorsPath + sFileName);
                                 }
 
                                 else if (File.Exists(sSubLastImportPath + sFileName))
                                 {
-                                    File.Copy(sSubLastImportPath + sFileName, sSubToCopyPath3 + sFileName);
-                                    WriteToLogFile("copied:" + sSubToCopyPath3 + sFileName);
+                                    File.Copy(sSubLastImportPath + sFileName, sCreditorsPath + sFileName);
+                                    WriteToLogFile("copied:" + sCreditorsPath + sFileName);
                                     sr.Close();
                                     File.Delete(sSubLastImportPath + sFileName);
                                     try
                                     {
-                                        File.Delete(sSubToCopyPath3 + "Creditors" + sSubMVersion + ".txt");
-                                        File.Move(sSubToCopyPath3 + sFileName, sSubToCopyPath3 + "Creditors" + sSubMVersion + ".txt");
+                                        File.Delete(sCreditorsPath + "Creditors" + sSubMVersion + ".txt");
+                                        File.Move(sCreditorsPath + sFileName, sCreditorsPath + "Creditors" + sSubMVersion + ".txt");
                                     }
                                     catch (Exception exz)
                                     {
                                         WriteToLogFile(exz.ToString());
                                     }
-                                    WriteToLogFile("copied:" + sSubToCopyPath3 + sFileName);
+                                    WriteToLogFile("copied:" + sCreditorsPath + sFileName);
                                 }
 
                             }
@@ -696,38 +694,38 @@ namespace BusinessLayer
                             {
                                 if (File.Exists(sSubToCopyPath + sFileName))
                                 {
-                                    File.Copy(sSubToCopyPath + sFileName, sSubToCopyPath3 + sFileName);
-                                    WriteToLogFile("copied:" + sSubToCopyPath3 + sFileName);
+                                    File.Copy(sSubToCopyPath + sFileName, sCreditorsPath + sFileName);
+                                    WriteToLogFile("copied:" + sCreditorsPath + sFileName);
                                     sr.Close();
                                     File.Delete(sSubToCopyPath + sFileName);
                                     try
                                     {
-                                        File.Delete(sSubToCopyPath3 + "Creditors" + sSubMVersion + ".txt");
-                                        File.Move(sSubToCopyPath3 + sFileName, sSubToCopyPath3 + "Creditors" + sSubMVersion + ".txt");
+                                        File.Delete(sCreditorsPath + "Creditors" + sSubMVersion + ".txt");
+                                        File.Move(sCreditorsPath + sFileName, sCreditorsPath + "Creditors" + sSubMVersion + ".txt");
                                     }
                                     catch (Exception exz)
                                     {
                                         WriteToLogFile(exz.ToString());
                                     }
-                                    WriteToLogFile("copied:" + sSubToCopyPath3 + sFileName);
+                                    WriteToLogFile("copied:" + sCreditorsPath + sFileName);
                                 }
 
                                 else if (File.Exists(sSubLastImportPath + sFileName))
                                 {
-                                    File.Copy(sSubLastImportPath + sFileName, sSubToCopyPath3 + sFileName);
-                                    WriteToLogFile("copied:" + sSubToCopyPath3 + sFileName);
+                                    File.Copy(sSubLastImportPath + sFileName, sCreditorsPath + sFileName);
+                                    WriteToLogFile("copied:" + sCreditorsPath + sFileName);
                                     sr.Close();
                                     File.Delete(sSubLastImportPath + sFileName);
                                     try
                                     {
-                                        File.Delete(sSubToCopyPath3 + "Creditors" + sSubMVersion + ".txt");
-                                        File.Move(sSubToCopyPath3 + sFileName, sSubToCopyPath3 + "Creditors" + sSubMVersion + ".txt");
+                                        File.Delete(sCreditorsPath + "Creditors" + sSubMVersion + ".txt");
+                                        File.Move(sCreditorsPath + sFileName, sCreditorsPath + "Creditors" + sSubMVersion + ".txt");
                                     }
                                     catch (Exception exz)
                                     {
                                         WriteToLogFile(exz.ToString());
                                     }
-                                    WriteToLogFile("copied:" + sSubToCopyPath3 + sFileName);
+                                    WriteToLogFile("copied:" + sCreditorsPath + sFileName);
                                 }
 
 
