@@ -369,85 +369,85 @@ namespace BusinessLayer
                                 else if (itemsImportDictionary.ContainsKey(SubaccountNumber))
                                 {
                                     //we extract the existing value, split it, update needed fields, join it and subsquently update the dictionary
-                                    var xsysVar = itemsImportDictionary[SubaccountNumber];
-                                    var xxsysVarSplit = xsysVar.Split('|');
+                                    var sExistingVar = itemsImportDictionary[SubaccountNumber];
+                                    var aExistingFields = sExistingVar.Split('|');
 
 
 
-                                    xxsysVarSplit[6] = ((sData == "currentyractual") && (startYear == pYear)) ? balance : xxsysVarSplit[6];
-                                    xxsysVarSplit[7] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_1 : xxsysVarSplit[7];
-                                    xxsysVarSplit[8] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_2 : xxsysVarSplit[8];
-                                    xxsysVarSplit[9] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_3 : xxsysVarSplit[9];
-                                    xxsysVarSplit[10] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_4 : xxsysVarSplit[10];
-                                    xxsysVarSplit[11] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_5 : xxsysVarSplit[11];
-                                    xxsysVarSplit[12] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_6 : xxsysVarSplit[12];
-                                    xxsysVarSplit[13] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_7 : xxsysVarSplit[13];
-                                    xxsysVarSplit[14] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_8 : xxsysVarSplit[14];
-                                    xxsysVarSplit[15] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_9 : xxsysVarSplit[15];
-                                    xxsysVarSplit[16] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_10 : xxsysVarSplit[16];
-                                    xxsysVarSplit[17] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_11 : xxsysVarSplit[17];
-                                    xxsysVarSplit[18] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_12 : xxsysVarSplit[18];
+                                    aExistingFields[6] = ((sData == "currentyractual") && (startYear == pYear)) ? balance : aExistingFields[6];
+                                    aExistingFields[7] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_1 : aExistingFields[7];
+                                    aExistingFields[8] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_2 : aExistingFields[8];
+                                    aExistingFields[9] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_3 : aExistingFields[9];
+                                    aExistingFields[10] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_4 : aExistingFields[10];
+                                    aExistingFields[11] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_5 : aExistingFields[11];
+                                    aExistingFields[12] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_6 : aExistingFields[12];
+                                    aExistingFields[13] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_7 : aExistingFields[13];
+                                    aExistingFields[14] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_8 : aExistingFields[14];
+                                    aExistingFields[15] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_9 : aExistingFields[15];
+                                    aExistingFields[16] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_10 : aExistingFields[16];
+                                    aExistingFields[17] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_11 : aExistingFields[17];
+                                    aExistingFields[18] = ((sData == "currentyractual") && (startYear == pYear)) ? CurrYr_Cycle_12 : aExistingFields[18];
 
-                                    xxsysVarSplit[19] = ((sData == "currentyrbudget") && (startYear == pYear)) ? balance : xxsysVarSplit[19];
-                                    xxsysVarSplit[20] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_1 : xxsysVarSplit[20];
-                                    xxsysVarSplit[21] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_2 : xxsysVarSplit[21];
-                                    xxsysVarSplit[22] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_3 : xxsysVarSplit[22];
-                                    xxsysVarSplit[23] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_4 : xxsysVarSplit[23];
-                                    xxsysVarSplit[24] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_5 : xxsysVarSplit[24];
-                                    xxsysVarSplit[25] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_6 : xxsysVarSplit[25];
-                                    xxsysVarSplit[26] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_7 : xxsysVarSplit[26];
-                                    xxsysVarSplit[27] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_8 : xxsysVarSplit[27];
-                                    xxsysVarSplit[28] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_9 : xxsysVarSplit[28];
-                                    xxsysVarSplit[29] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_10 : xxsysVarSplit[29];
-                                    xxsysVarSplit[30] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_11 : xxsysVarSplit[30];
-                                    xxsysVarSplit[31] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_12 : xxsysVarSplit[31];
+                                    aExistingFields[19] = ((sData == "currentyrbudget") && (startYear == pYear)) ? balance : aExistingFields[19];
+                                    aExistingFields[20] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_1 : aExistingFields[20];
+                                    aExistingFields[21] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_2 : aExistingFields[21];
+                                    aExistingFields[22] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_3 : aExistingFields[22];
+                                    aExistingFields[23] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_4 : aExistingFields[23];
+                                    aExistingFields[24] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_5 : aExistingFields[24];
+                                    aExistingFields[25] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_6 : aExistingFields[25];
+                                    aExistingFields[26] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_7 : aExistingFields[26];
+                                    aExistingFields[27] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_8 : aExistingFields[27];
+                                    aExistingFields[28] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_9 : aExistingFields[28];
+                                    aExistingFields[29] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_10 : aExistingFields[29];
+                                    aExistingFields[30] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_11 : aExistingFields[30];
+                                    aExistingFields[31] = ((sData == "currentyrbudget") && (startYear == pYear)) ? CurrYr_Cycle_12 : aExistingFields[31];
 
-                                    xxsysVarSplit[32] = ((sData == "prioryractual") && (startYear == pYear)) ? balance : xxsysVarSplit[32];
-                                    xxsysVarSplit[33] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_1 : xxsysVarSplit[33];
-                                    xxsysVarSplit[34] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_2 : xxsysVarSplit[34];
-                                    xxsysVarSplit[35] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_3 : xxsysVarSplit[35];
-                                    xxsysVarSplit[36] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_4 : xxsysVarSplit[36];
-                                    xxsysVarSplit[37] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_5 : xxsysVarSplit[37];
-                                    xxsysVarSplit[38] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_6 : xxsysVarSplit[38];
-                                    xxsysVarSplit[39] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_7 : xxsysVarSplit[39];
-                                    xxsysVarSplit[40] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_8 : xxsysVarSplit[40];
-                                    xxsysVarSplit[41] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_9 : xxsysVarSplit[41];
-                                    xxsysVarSplit[42] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_10 : xxsysVarSplit[42];
-                                    xxsysVarSplit[43] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_11 : xxsysVarSplit[43];
-                                    xxsysVarSplit[44] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_12 : xxsysVarSplit[44];
+                                    aExistingFields[32] = ((sData == "prioryractual") && (startYear == pYear)) ? balance : aExistingFields[32];
+                                    aExistingFields[33] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_1 : aExistingFields[33];
+                                    aExistingFields[34] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_2 : aExistingFields[34];
+                                    aExistingFields[35] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_3 : aExistingFields[35];
+                                    aExistingFields[36] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_4 : aExistingFields[36];
+                                    aExistingFields[37] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_5 : aExistingFields[37];
+                                    aExistingFields[38] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_6 : aExistingFields[38];
+                                    aExistingFields[39] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_7 : aExistingFields[39];
+                                    aExistingFields[40] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_8 : aExistingFields[40];
+                                    aExistingFields[41] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_9 : aExistingFields[41];
+                                    aExistingFields[42] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_10 : aExistingFields[42];
+                                    aExistingFields[43] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_11 : aExistingFields[43];
+                                    aExistingFields[44] = ((sData == "prioryractual") && (startYear == pYear)) ? CurrYr_Cycle_12 : aExistingFields[44];
 
-                                    xxsysVarSplit[45] = ((sData == "prioryrbudget") && (startYear == pYear)) ? balance : xxsysVarSplit[45];
-                                    xxsysVarSplit[46] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_1 : xxsysVarSplit[46];
-                                    xxsysVarSplit[47] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_2 : xxsysVarSplit[47];
-                                    xxsysVarSplit[48] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_3 : xxsysVarSplit[48];
-                                    xxsysVarSplit[49] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_4 : xxsysVarSplit[49];
-                                    xxsysVarSplit[50] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_5 : xxsysVarSplit[50];
-                                    xxsysVarSplit[51] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_6 : xxsysVarSplit[51];
-                                    xxsysVarSplit[52] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_7 : xxsysVarSplit[52];
-                                    xxsysVarSplit[53] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_8 : xxsysVarSplit[53];
-                                    xxsysVarSplit[54] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_9 : xxsysVarSplit[54];
-                                    xxsysVarSplit[55] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_10 : xxsysVarSplit[55];
-                                    xxsysVarSplit[56] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_11 : xxsysVarSplit[56];
-                                    xxsysVarSplit[57] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_12 : xxsysVarSplit[57];
+                                    aExistingFields[45] = ((sData == "prioryrbudget") && (startYear == pYear)) ? balance : aExistingFields[45];
+                                    aExistingFields[46] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_1 : aExistingFields[46];
+                                    aExistingFields[47] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_2 : aExistingFields[47];
+                                    aExistingFields[48] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_3 : aExistingFields[48];
+                                    aExistingFields[49] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_4 : aExistingFields[49];
+                                    aExistingFields[50] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_5 : aExistingFields[50];
+                                    aExistingFields[51] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_6 : aExistingFields[51];
+                                    aExistingFields[52] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_7 : aExistingFields[52];
+                                    aExistingFields[53] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_8 : aExistingFields[53];
+                                    aExistingFields[54] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_9 : aExistingFields[54];
+                                    aExistingFields[55] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_10 : aExistingFields[55];
+                                    aExistingFields[56] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_11 : aExistingFields[56];
+                                    aExistingFields[57] = ((sData == "prioryrbudget") && (startYear == pYear)) ? CurrYr_Cycle_12 : aExistingFields[57];
 
-                                    xxsysVarSplit[58] = ((sData == "priorprioryractual") && (startYear == pYear)) ? balance : xxsysVarSplit[58];
-                                    xxsysVarSplit[59] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_1 : xxsysVarSplit[59];
-                                    xxsysVarSplit[60] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_2 : xxsysVarSplit[60];
-                                    xxsysVarSplit[61] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_3 : xxsysVarSplit[61];
-                                    xxsysVarSplit[62] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_4 : xxsysVarSplit[62];
-                                    xxsysVarSplit[63] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_5 : xxsysVarSplit[63];
-                                    xxsysVarSplit[64] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_6 : xxsysVarSplit[64];
-                                    xxsysVarSplit[65] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_7 : xxsysVarSplit[65];
-                                    xxsysVarSplit[66] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_8 : xxsysVarSplit[66];
-                                    xxsysVarSplit[67] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_9 : xxsysVarSplit[67];
-                                    xxsysVarSplit[68] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_10 : xxsysVarSplit[68];
-                                    xxsysVarSplit[69] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_11 : xxsysVarSplit[69];
-                                    xxsysVarSplit[70] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_12 : xxsysVarSplit[70];
+                                    aExistingFields[58] = ((sData == "priorprioryractual") && (startYear == pYear)) ? balance : aExistingFields[58];
+                                    aExistingFields[59] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_1 : aExistingFields[59];
+                                    aExistingFields[60] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_2 : aExistingFields[60];
+                                    aExistingFields[61] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_3 : aExistingFields[61];
+                                    aExistingFields[62] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_4 : aExistingFields[62];
+                                    aExistingFields[63] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_5 : aExistingFields[63];
+                                    aExistingFields[64] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_6 : aExistingFields[64];
+                                    aExistingFields[65] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_7 : aExistingFields[65];
+                                    aExistingFields[66] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_8 : aExistingFields[66];
+                                    aExistingFields[67] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_9 : aExistingFields[67];
+                                    aExistingFields[68] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_10 : aExistingFields[68];
+                                    aExistingFields[69] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_11 : aExistingFields[69];
+                                    aExistingFields[70] = ((sData == "priorprioryractual") && (startYear == pYear)) ? CurrYr_Cycle_12 : aExistingFields[70];
 
                                     //put the arr back together
-                                    xsysVar = String.Join("|", xxsysVarSplit);
+                                    sExistingVar = String.Join("|", aExistingFields);
 
-                                    itemsImportDictionary[SubaccountNumber] = xsysVar;
+                                    itemsImportDictionary[SubaccountNumber] = sExistingVar;
 
                                 }
 
@@ -618,38 +618,38 @@ namespace BusinessLayer
 
         public static string sDateString(string sParm)
         {
-            var sDate = sParm.Split('/')[0];
+            var sYear = sParm.Split('/')[0];
             var sMonth = sParm.Split('/')[1];
-            var sYear = sParm.Split('/')[2];
+            var sDay = sParm.Split('/')[2];
 
-            GlobalITSVariables.actualEndYear = int.Parse(sDate);
+            GlobalITSVariables.actualEndYear = int.Parse(sYear);
 
             switch (sMonth)
             {
                 case "01":
-                    return sYear + "-" + "Jan" + "-" + sDate;
+                    return sDay + "-" + "Jan" + "-" + sYear;
                 case "02":
-                    return sYear + "-" + "Feb" + "-" + sDate;
+                    return sDay + "-" + "Feb" + "-" + sYear;
                 case "03":
-                    return sYear + "-" + "Mar" + "-" + sDate;
+                    return sDay + "-" + "Mar" + "-" + sYear;
                 case "04":
-                    return sYear + "-" + "Apr" + "-" + sDate;
+                    return sDay + "-" + "Apr" + "-" + sYear;
                 case "05":
-                    return sYear + "-" + "May" + "-" + sDate;
+                    return sDay + "-" + "May" + "-" + sYear;
                 case "06":
-                    return sYear + "-" + "Jun" + "-" + sDate;
+                    return sDay + "-" + "Jun" + "-" + sYear;
                 case "07":
-                    return sYear + "-" + "Jul" + "-" + sDate;
+                    return sDay + "-" + "Jul" + "-" + sYear;
                 case "08":
-                    return sYear + "-" + "Aug" + "-" + sDate;
+                    return sDay + "-" + "Aug" + "-" + sYear;
                 case "09":
-                    return sYear + "-" + "Sep" + "-" + sDate;
+                    return sDay + "-" + "Sep" + "-" + sYear;
                 case "10":
-                    return sYear + "-" + "Oct" + "-" + sDate;
+                    return sDay + "-" + "Oct" + "-" + sYear;
                 case "11":
-                    return sYear + "-" + "Nov" + "-" + sDate;
+                    return sDay + "-" + "Nov" + "-" + sYear;
                 case "12":
-                    return sYear + "-" + "Dec" + "-" + sDate;
+                    return sDay + "-" + "Dec" + "-" + sYear;
                 default:
                     return "";
 
