@@ -37,7 +37,7 @@ namespace BusinessLayer
                 string[] cwDocuments = RemoveBracesFromArrayParameter(parameters[4].Replace('|', ',')).Trim().Split(',');
                 string FinYear = "'" + parameters[5].Replace("'", "''") + "'";
 
-                bool blnIsLocal = (bool)(bool.Parse(parameters[6]));
+                bool blnIsLocal = bool.Parse(parameters[6]);
                 string strFiscal = "";
                 if (blnIsLocal)
                 {
@@ -62,18 +62,16 @@ namespace BusinessLayer
                     Process.Start(processInfo);
                 }
 
-                string strPath = strNewFilePath;
-
-                if (Directory.Exists(strPath))
+                if (Directory.Exists(strNewFilePath))
                 {
-                    Directory.Delete(strPath, true);
+                    Directory.Delete(strNewFilePath, true);
                 }
-                DirectoryInfo oDir = Directory.CreateDirectory(strPath);
+                Directory.CreateDirectory(strNewFilePath);
 
                 SyvoFenImportClass.WriteToLogFile("About to start the connection");
 
                 CWApplication oCloseApp = new CWApplication();
-                CWClient sCWClientClose = oCloseApp.Clients.Open(cwConnectString);
+                CWClient oCWClient = oCloseApp.Clients.Open(cwConnectString);
 
                 try
                 {
@@ -81,7 +79,7 @@ namespace BusinessLayer
                     #region "CW open files before connecting to DB"
                     //setcvdb
                     SyvoFenImportClass.WriteToLogFile("Add the CVDB value");
-                    SyvoFenImportClass.SetCVDBValue(sCWClientClose, "", "", "MSPINNER", "1", cwConnectString);
+                    SyvoFenImportClass.SetCVDBValue(oCWClient, "", "", "MSPINNER", "1", cwConnectString);
                     #endregion
                     SyvoFenImportClass.WriteToLogFile("Start Connection To DB");
                     SyvoFenImportClass.WriteToLogFileSteps("Step 1 of 1", strLogFilePath);

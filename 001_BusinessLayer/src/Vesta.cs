@@ -261,22 +261,21 @@ namespace BusinessLayer
                 processInfo.WindowStyle = ProcessWindowStyle.Maximized;
                 Process.Start(processInfo);
                
-                string strPath = strNewFilePath;
-                if (Directory.Exists(strPath))
+                if (Directory.Exists(strNewFilePath))
                 {
-                    Directory.Delete(strPath, true);
+                    Directory.Delete(strNewFilePath, true);
                 }
                
-                DirectoryInfo oDir = Directory.CreateDirectory(strPath);
+                Directory.CreateDirectory(strNewFilePath);
 
 
                 SyvoFenImportClass.WriteToLogFile("About to start the connection");
 
                 CWApplication oCloseApp = new CWApplication();
-                CWClient sCWClientClose = oCloseApp.Clients.Open(sCWPath);
+                CWClient oCWClient = oCloseApp.Clients.Open(sCWPath);
 
-                sCWClientClose.ClientOptions.Layout = "mSCOASpinner";
-                sCWClientClose.ClientOptions.Layout = "mSCOASpinner";
+                oCWClient.ClientOptions.Layout = "mSCOASpinner";
+                oCWClient.ClientOptions.Layout = "mSCOASpinner";
 
                 oCloseApp.UpdateUI();
 
@@ -290,8 +289,8 @@ namespace BusinessLayer
                     //setcvdb
                     SyvoFenImportClass.WriteToLogFile("Add the CVDB value");
 
-                    SyvoFenImportClass.SetCVDBValue(sCWClientClose, "", "", "IMPORTSTATUS", "", sCWPath);
-                    SyvoFenImportClass.SetCVDBValue(sCWClientClose, "", "", "MSPINNER", "1", sCWPath);
+                    SyvoFenImportClass.SetCVDBValue(oCWClient, "", "", "IMPORTSTATUS", "", sCWPath);
+                    SyvoFenImportClass.SetCVDBValue(oCWClient, "", "", "MSPINNER", "1", sCWPath);
                     #endregion
                     SyvoFenImportClass.WriteToLogFile("Start Connection To DB");
                     SyvoFenImportClass.WriteToLogFileSteps("Step 1 of 1", strLogFilePath);
@@ -304,8 +303,8 @@ namespace BusinessLayer
                         SyvoFenImportClass.dispose(SyvoFenImportClass.DisplayNotifications("Error", "Error Connecting to database"));
                         SyvoFenImportClass.WriteToLogFile("Error Could not open a connection to the database");
                         SyvoFenImportClass.WriteToLogFileSteps("Error Could not open a connection to the database", strLogFilePath);
-                        sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
-                        sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
+                        oCWClient.ClientOptions.Layout = "SANationalTreasury";
+                        oCWClient.ClientOptions.Layout = "SANationalTreasury";
                         oCloseApp.UpdateUI();
                         return;
                     }
@@ -316,7 +315,7 @@ namespace BusinessLayer
                     //Open Notification
                     NotifyIcon oNotifyIcon = SyvoFenImportClass.DisplayNotifications("Connected", "Connected to Database for synchronization.");
 
-                    SyvoFenImportClass.SetCVDBValue(sCWClientClose, "", "", "IMPORTSTATUS", "Step 1 of 5", sCWPath);
+                    SyvoFenImportClass.SetCVDBValue(oCWClient, "", "", "IMPORTSTATUS", "Step 1 of 5", sCWPath);
                     Thread.Sleep(5000);
                     //for each tables 
                     for (int i = 0; i < sTables.Length; i++)
@@ -374,7 +373,7 @@ namespace BusinessLayer
                                             if (row.Table.Columns.Count == 10)
                                             {
 
-                                                sw.WriteLine(row["Demarcationcode"].ToString().Trim().ToString().Trim() + "|" + row["Year"].ToString().Trim().ToString().Trim() + "|"
+                                                sw.WriteLine(row["Demarcationcode"].ToString().Trim() + "|" + row["Year"].ToString().Trim() + "|"
                                                      + row["Type"].ToString().Trim() + " |" + row["Project"].ToString().Trim() + "|"
                                                      + row["Function"].ToString().Trim() + "|" + row["Item"].ToString().Trim() + "|"
                                                      + row["Fund"].ToString().Trim() + "|" + row["Cost"].ToString().Trim() + "|"
@@ -438,7 +437,7 @@ namespace BusinessLayer
                                             if (row.Table.Columns.Count == 10)
                                             {
 
-                                                sw.WriteLine(row["Demarcationcode"].ToString().Trim().ToString().Trim() + "|" + row["Year"].ToString().Trim().ToString().Trim() + "|"
+                                                sw.WriteLine(row["Demarcationcode"].ToString().Trim() + "|" + row["Year"].ToString().Trim() + "|"
                                                      + row["Type"].ToString().Trim() + " |" + row["Project"].ToString().Trim() + "|"
                                                      + row["Function"].ToString().Trim() + "|" + row["Item"].ToString().Trim() + "|"
                                                      + row["Fund"].ToString().Trim() + "|" + row["Cost"].ToString().Trim() + "|"
@@ -487,7 +486,7 @@ namespace BusinessLayer
                                         if (row.Table.Columns.Count == 10)
                                         {
 
-                                            sw.WriteLine(row["Demarcationcode"].ToString().Trim().ToString().Trim() + "|" + row["Year"].ToString().Trim().ToString().Trim() + "|"
+                                            sw.WriteLine(row["Demarcationcode"].ToString().Trim() + "|" + row["Year"].ToString().Trim() + "|"
                                                  + row["Type"].ToString().Trim() + " |" + row["Project"].ToString().Trim() + "|"
                                                  + row["Function"].ToString().Trim() + "|" + row["Item"].ToString().Trim() + "|"
                                                  + row["Fund"].ToString().Trim() + "|" + row["Cost"].ToString().Trim() + "|"
@@ -519,8 +518,8 @@ namespace BusinessLayer
                     NotifyIcon oNotifyIcon = SyvoFenImportClass.DisplayNotifications("Error", "Error Connecting to database");
                     SyvoFenImportClass.WriteToLogFile(ex.ToString());
                     SyvoFenImportClass.dispose(oNotifyIcon);
-                    sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
-                    sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
+                    oCWClient.ClientOptions.Layout = "SANationalTreasury";
+                    oCWClient.ClientOptions.Layout = "SANationalTreasury";
                     oCloseApp.UpdateUI();
                     // The import does not run on data files that the error left incomplete.
                     SyvoFenImportClass.RemoveCVDBValue(sCWPath);
@@ -532,15 +531,15 @@ namespace BusinessLayer
                 {
                     //Import file with values into syvofen.
                     //Call the CWClient function
-                    SyvoFenImportClass.SetCVDBValue(sCWClientClose, "", "", "IMPORTSTATUS", " Step 2 of 5", sCWPath);
+                    SyvoFenImportClass.SetCVDBValue(oCWClient, "", "", "IMPORTSTATUS", " Step 2 of 5", sCWPath);
                     Thread.Sleep(5000);
                     SyvoFenImportClass.WriteToLogFile("Start of Full integration Into Syvofen");
                     string strResult;
                     strResult = SyvoFenImportClass.SyvoFenImport(strNewFilePath, sCWPath,"",false,"",null);
 
                     SyvoFenImportClass.WriteToLogFile("Remove the CVDB value");
-                    SyvoFenImportClass.SetCVDBValue(sCWClientClose, "", "", "IMPORTSTATUS", "", sCWPath);
-                    SyvoFenImportClass.SetCVDBValue(sCWClientClose, "", "", "IMPORTSTATUS", "Step 5 of 5", sCWPath);
+                    SyvoFenImportClass.SetCVDBValue(oCWClient, "", "", "IMPORTSTATUS", "", sCWPath);
+                    SyvoFenImportClass.SetCVDBValue(oCWClient, "", "", "IMPORTSTATUS", "Step 5 of 5", sCWPath);
 
                     SyvoFenImportClass.RemoveCVDBValue(sCWPath);
 
@@ -551,8 +550,8 @@ namespace BusinessLayer
                         SyvoFenImportClass.WriteToLogFile("Start Of CW Open File Sequence");
                         SyvoFenImportClass.OpenCVDocument(sCWPath, sDocuments);
 
-                        sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
-                        sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
+                        oCWClient.ClientOptions.Layout = "SANationalTreasury";
+                        oCWClient.ClientOptions.Layout = "SANationalTreasury";
                         oCloseApp.UpdateUI();
 
                         SyvoFenImportClass.WriteToLogFile("End of CW Open File Sequence");
@@ -567,8 +566,8 @@ namespace BusinessLayer
                         NotifyIcon oNotifyIconEnd = SyvoFenImportClass.DisplayNotifications("SyvoFen Synchronization Error", "Data has not been synchronized");
                         SyvoFenImportClass.dispose(oNotifyIconEnd);
                         SyvoFenImportClass.OpenCVDocument(sCWPath, sDocuments);
-                        sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
-                        sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
+                        oCWClient.ClientOptions.Layout = "SANationalTreasury";
+                        oCWClient.ClientOptions.Layout = "SANationalTreasury";
                         oCloseApp.UpdateUI();
                     }
                 }
@@ -580,11 +579,11 @@ namespace BusinessLayer
                 }
                 finally
                 {
-                    sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
-                    sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
+                    oCWClient.ClientOptions.Layout = "SANationalTreasury";
+                    oCWClient.ClientOptions.Layout = "SANationalTreasury";
                     oCloseApp.UpdateUI();
                     //get rid of the unused objects.
-                    sCWClientClose = null;
+                    oCWClient = null;
                     oCloseApp = null;
                 }
 
@@ -603,9 +602,9 @@ namespace BusinessLayer
                     try
                     {
                         CWApplication oCloseApp = new CWApplication();
-                        CWClient sCWClientClose = oCloseApp.Clients.Open(sCWPath);
-                        sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
-                        sCWClientClose.ClientOptions.Layout = "SANationalTreasury";
+                        CWClient oCWClient = oCloseApp.Clients.Open(sCWPath);
+                        oCWClient.ClientOptions.Layout = "SANationalTreasury";
+                        oCWClient.ClientOptions.Layout = "SANationalTreasury";
                         oCloseApp.UpdateUI();
                     }
                     catch (Exception exReset)
