@@ -85,16 +85,16 @@ namespace BusinessLayer
                         sqlConn.Close();
 
 
-                        DataLayer.SQLConnectionClass sqlstuff;
+                        DataLayer.SQLConnectionClass sqlConnectionClass;
                         System.Data.SqlClient.SqlConnection SqlCon;
                         {
 
-                            sqlstuff = new DataLayer.SQLConnectionClass();
-                            SqlCon = sqlstuff.OpenConnection(connection);
+                            sqlConnectionClass = new DataLayer.SQLConnectionClass();
+                            SqlCon = sqlConnectionClass.OpenConnection(connection);
                             ConnectionState State = SqlCon.State;
                             SyvoFenImportClass.WriteToLogFile(State.ToString());
                         }
-                        string falseProcname = "SP_CWP_TRIALBALANCE_INCOMESTATEMENT";
+                        string incomeProcname = "SP_CWP_TRIALBALANCE_INCOMESTATEMENT";
                         SyvoFenImportClass.WriteToLogFile($"Data retrieved from the database1");
                         int i = 0;
                         int ii = 0;
@@ -119,8 +119,8 @@ namespace BusinessLayer
                         }
 
                         //Stored Proc Gets data from DB and adds it to a dataset
-                        DataSet data = sqlstuff.SQLDataReaderStoredProc(falseProcname, SqlCon);
-                        sqlstuff.CloseConnection(SqlCon);
+                        DataSet data = sqlConnectionClass.SQLDataReaderStoredProc(incomeProcname, SqlCon);
+                        sqlConnectionClass.CloseConnection(SqlCon);
                         SyvoFenImportClass.WriteToLogFile($"Data retrieved from the database2");
                         SyvoFenImportClass.WriteToLogFile($"data2 row count" + data.Tables.Count);
                         for (; data2a < data.Tables.Count; data2a++)
@@ -424,8 +424,8 @@ namespace BusinessLayer
             try
             {
                 string connectionOverride = "Persist Security Info=False;User ID=" + sUserName + ";Password=" + sPwrd + ";Initial Catalog=master;Server=" + sDataSource;
-                DataLayer.SQLConnectionClass sqlstuff = new DataLayer.SQLConnectionClass();
-                testConn = sqlstuff.OpenConnection(connectionOverride);
+                DataLayer.SQLConnectionClass sqlConnectionClass = new DataLayer.SQLConnectionClass();
+                testConn = sqlConnectionClass.OpenConnection(connectionOverride);
                 return testConn;
             }
             catch (Exception ex)
