@@ -57,7 +57,7 @@ namespace BusinessLayer
                 {
                     // Reads data.attributes.token; a missing key throws here and ends up in the
                     // catch below, which only logs it.
-                    PsVariables.sToken = JObject.Parse((string)response.Content)["data"]["attributes"]["token"].ToString().Trim();
+                    PsVariables.sToken = JObject.Parse(response.Content)["data"]["attributes"]["token"].ToString().Trim();
                 }
                 // Logs the status code whether or not the call succeeded.
                 WriteToLogFile(response.StatusCode.ToString());
@@ -277,7 +277,7 @@ namespace BusinessLayer
                 string csPath = PsVariables.sPath;
                 // Opens the client file at sPath with the credentials in the settings; FilePath
                 // becomes the folder prefix for every download.
-                var connection = ((ICWClients)app.Clients).Open(csPath, ConfigurationManager.AppSettings["SyvoFenUser"], ConfigurationManager.AppSettings["SyvoFenPassword"]);
+                var connection = app.Clients.Open(csPath, ConfigurationManager.AppSettings["SyvoFenUser"], ConfigurationManager.AppSettings["SyvoFenPassword"]);
                 PsVariables.sClientPath = connection.FilePath;
             }
             catch (Exception er)

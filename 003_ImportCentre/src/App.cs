@@ -54,9 +54,9 @@ namespace ImportCentre
 				case "MSCOADSTESTING":
 
 					GlobalVariables.sPath = s[1];
-					string sVTB = s[2];
+					string sDataStringsFolder = s[2];
 					string sPath = s[1];
-					SyvoFenImportClass.SyvoFenImport(sVTB, sPath, "", false, "mSCOA");
+					SyvoFenImportClass.SyvoFenImport(sDataStringsFolder, sPath, "", false, "mSCOA");
 					File.Create(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\AutoTest.txt").Close();
 					break;
 
@@ -66,7 +66,7 @@ namespace ImportCentre
 					SyvoFenImportClass.SetCVDBValue(SyvoFenImportClass.CreateoClient(spath, "sup"), "", "", "MSPINNER", "1", spath);
 					Type cwType = Type.GetTypeFromCLSID(new Guid("FF54C0FC-3EB4-11D3-86CA-00105A22894E"));
 					SyvoFen.CWApplication oApp = (SyvoFen.CWApplication)Activator.CreateInstance(cwType);
-					SyvoFenImportClass.SyvoFenImport((string)SyvoFenImportClass.GetDSPath(oApp["ProgramPath"] + @"Scripts\SA IFRS\Remote Scripts\ImportCentre\Vesta\DSpath.txt"), spath, "", false, "x");
+					SyvoFenImportClass.SyvoFenImport(SyvoFenImportClass.GetDSPath(oApp["ProgramPath"] + @"Scripts\SA IFRS\Remote Scripts\ImportCentre\Vesta\DSpath.txt"), spath, "", false, "x");
 					SyvoFenImportClass.RemoveCVDBValue(spath);
 					break;
 
@@ -124,10 +124,10 @@ namespace ImportCentre
 
 				case "PRIVYSEAL":
 
-					PsVariables.sPath = s[1].ToString().Trim();
-					PsVariables.sPng = s[2].ToString().Trim();
-					PsVariables.sSvg = s[3].ToString().Trim();
-					PsVariables.sPdf = s[4].ToString().Trim();
+					PsVariables.sPath = s[1].Trim();
+					PsVariables.sPng = s[2].Trim();
+					PsVariables.sSvg = s[3].Trim();
+					PsVariables.sPdf = s[4].Trim();
 
 					var oPsForm = new PrivySealLogin();
 					oPsForm.ShowDialog();
@@ -145,8 +145,8 @@ namespace ImportCentre
 					if (System.IO.File.Exists(spathITS) == false)
 					{
 						
-						var oPsForm1ITS = new ITSEndpointConfig();
-						oPsForm1ITS.ShowDialog();
+						var oITSEndpointForm = new ITSEndpointConfig();
+						oITSEndpointForm.ShowDialog();
 
 						if(GlobalVariables.ITSTxtResult == false)
 						{
@@ -155,8 +155,8 @@ namespace ImportCentre
 					}
 
 
-						var oPsFormITS = new ITSLogin();
-						oPsFormITS.ShowDialog();
+						var oITSLoginForm = new ITSLogin();
+						oITSLoginForm.ShowDialog();
 						break;
 
 				case "ITSSET":
@@ -175,14 +175,14 @@ namespace ImportCentre
 						{
 							System.IO.File.Delete(spathITSSET);
 
-							var oPsForm1ITSSET = new ITSEndpointConfig();
-							oPsForm1ITSSET.ShowDialog();
+							var oITSEndpointForm = new ITSEndpointConfig();
+							oITSEndpointForm.ShowDialog();
 						}
 
 						else
 						{
-							var oPsForm1ITSSET = new ITSEndpointConfig();
-							oPsForm1ITSSET.ShowDialog();
+							var oITSEndpointForm = new ITSEndpointConfig();
+							oITSEndpointForm.ShowDialog();
 						}
 
 					}

@@ -209,9 +209,8 @@ namespace SAPB1
 
 
             string PickCW = CW_Path_Input.Text;
-            string CWFile = PickCW;
 
-            string path = CWFile;
+            string path = PickCW;
             // Must derive the same file name as the query handlers, or the import reads a
             // different file than the one written.
             path = Path.ChangeExtension(path, null);
