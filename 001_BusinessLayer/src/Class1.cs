@@ -32,26 +32,25 @@ namespace BusinessLayer
         {
             try
             {
-                string filer = sFilePath;
-                string sExtension = Path.GetFileName(filer);
+                string sFileName = Path.GetFileName(sFilePath);
                 var path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 path += "\\Datastrings\\";
-                string newfilePath = path + sExtension;
+                string newfilePath = path + sFileName;
                 if (!File.Exists(newfilePath))
                 {
                     if (Directory.Exists(path))
                     {
-                        SyvoFenImportClass.WriteToLogFile(filer);
+                        SyvoFenImportClass.WriteToLogFile(sFilePath);
                         SyvoFenImportClass.WriteToLogFile(newfilePath);
-                        File.Copy(filer, newfilePath);
+                        File.Copy(sFilePath, newfilePath);
                         RemoveBlanklines(newfilePath);
                     }
                     else
                     {
                         Directory.CreateDirectory(path);
-                        SyvoFenImportClass.WriteToLogFile(filer);
+                        SyvoFenImportClass.WriteToLogFile(sFilePath);
                         SyvoFenImportClass.WriteToLogFile(newfilePath);
-                        File.Copy(filer, newfilePath);
+                        File.Copy(sFilePath, newfilePath);
                         RemoveBlanklines(newfilePath);
                     }                    
                 }

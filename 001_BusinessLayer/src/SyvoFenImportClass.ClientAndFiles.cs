@@ -388,7 +388,6 @@ namespace BusinessLayer
                 // Directory.Delete throws if anything is left in it, with that error logged by the
                 // outer catch.
                 string sSubLedgerDir = sFromPath + "Subledger";
-                string FileYearEnd = sFileYearEndDate;
 
                 ArrayList alDataSourceNames = new ArrayList();
 
@@ -438,7 +437,7 @@ namespace BusinessLayer
                     // Each returned entry is a '?'-separated record. Index 0 is the file name
                     // without ".txt", index 3 holds the count, and index 4 holds the version
                     // suffix used in the new names below.
-                    alDataSourceNames = MscoaGetTheNamesOfTheFilesInTheFolderSubLedger(sSubToCopyPath, null, FileYearEnd);
+                    alDataSourceNames = MscoaGetTheNamesOfTheFilesInTheFolderSubLedger(sSubToCopyPath, null, sFileYearEndDate);
                     string[] f = Directory.GetFiles(sSubToCopyPath);
 
 

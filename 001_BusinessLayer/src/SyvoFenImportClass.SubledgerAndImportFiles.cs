@@ -25,9 +25,8 @@ namespace BusinessLayer
 
             try
             {
-                string sFileYearEndDate1 = sFileYearEndDate;
-                ArrayList myArray = MscoaGetTheNamesOfTheFilesInTheFolderSubLedger(sCopiedTo + "Debtors\\", null, sFileYearEndDate1);
-                ArrayList myArray2 = MscoaGetTheNamesOfTheFilesInTheFolderSubLedger(sCopiedTo + "Creditors\\", null, sFileYearEndDate1);
+                ArrayList myArray = MscoaGetTheNamesOfTheFilesInTheFolderSubLedger(sCopiedTo + "Debtors\\", null, sFileYearEndDate);
+                ArrayList myArray2 = MscoaGetTheNamesOfTheFilesInTheFolderSubLedger(sCopiedTo + "Creditors\\", null, sFileYearEndDate);
                 myArray = MscoaDetermineIfAnyOfTheseFilesNeedToBeExcludedFromTheImport2(myArray, sFileYearEndDate);
                 myArray2 = MscoaDetermineIfAnyOfTheseFilesNeedToBeExcludedFromTheImport2(myArray2, sFileYearEndDate);
                 Dictionary<string, MonthlyMovements> dSubDictionary = new Dictionary<string, MonthlyMovements>();

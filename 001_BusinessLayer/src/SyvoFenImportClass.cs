@@ -111,9 +111,8 @@ Accounts=null;";
                     sSubLedgerLastImportLocation = sImportLocation + @"LastImported Subledger\";
 
                 //separate the normal datastrings from the subLedger datastrings
-                string sFileSavePath = fileSavePath;
                 SetCVDBValue(theClient, "", "", "IMPORTSTATUS", "Step 3 of 13", CWFilePath);
-                SeparateDataStringFiles(sFileSavePath, sSubLedgerToBeImportedLocation, sSubLedgerLastImportLocation, sCurrentYearShort, sTempDirectory);
+                SeparateDataStringFiles(fileSavePath, sSubLedgerToBeImportedLocation, sSubLedgerLastImportLocation, sCurrentYearShort, sTempDirectory);
                 WriteToLogFile("writing SubLedger DS contents to a Dictionary");
                 SetCVDBValue(theClient, "", "", "IMPORTSTATUS", "Step 4 of 13", CWFilePath);
                 System.Threading.Thread.Sleep(5000);
